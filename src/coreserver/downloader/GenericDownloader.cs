@@ -1,0 +1,51 @@
+using System;
+using System.Collections;
+using UnityEngine;
+using UnityEngine.Networking;
+
+namespace zaltanix.coreserver.downloader
+{
+    public class GenericDownloader : MonoBehaviour, IGenericDownloader
+    {
+        public void DownloadText(string url, int retries, float seconds, Action<string> onOk, Action<int> onFail)
+        {
+            StartCoroutine(Download(url, retries, seconds, onOk, onFail));
+        }
+
+        public void InitEngine()
+        {
+
+        }
+
+        public void StopEngine()
+        {
+            StopAllCoroutines();
+        }
+
+        IEnumerator Download(string url, int retries, float seconds, Action<string> onOk, Action<int> onFail)
+        {
+            while (retries > 0)
+            {
+                var web = UnityWebRequest.Get(url);
+                yield return web.Send();
+
+                if (web.isNetworkError)
+                {
+                    Debug.LogError("ERROR DOWNLOADING " + url + " Pending retries: " + retries);
+                    if(--retries == 0 && onFail != null)
+                    {
+                        onFail((int)web.responseCode);
+                    }
+                }
+                else
+                {
+                    if (onOk != null)
+                    {
+                        onOk(web.downloadHandler.text);
+                    }
+                    break;
+                }
+            }
+        }
+    }
+}
