@@ -51,7 +51,7 @@ namespace zaltanix.gachaparser {
 					
 					global::haxe.lang.Runtime.setField(((object) (pFinal) ), "category", 762063614, ((object) (str) ));
 					global::haxe.lang.Runtime.setField_f(((object) (pFinal) ), "qty", 5645366, global::haxe.lang.Runtime.toDouble(global::haxe.root.Std.parseInt(((string) (global::haxe.lang.Runtime.toString(global::haxe.lang.Runtime.getField(global::haxe.root.Reflect.field(((object) (docEntry) ), ((string) (global::haxe.lang.Runtime.concat("gsx_qty", global::haxe.lang.Runtime.toString(((int) (k) )))))), "_t", 21301, true))) ))));
-					global::haxe.lang.Runtime.setField(((object) (pFinal) ), "force_qty", 1502407842, global::haxe.lang.Runtime.getField(global::haxe.root.Reflect.field(((object) (docEntry) ), ((string) (global::haxe.lang.Runtime.concat("gsx_forceqty", global::haxe.lang.Runtime.toString(((int) (k) ))))), "_t", 21301, true)));
+					global::haxe.lang.Runtime.setField(((object) (pFinal) ), "force_qty", 1502407842, global::haxe.lang.Runtime.getField(global::haxe.root.Reflect.field(((object) (docEntry) ), ((string) (global::haxe.lang.Runtime.concat("gsx_forceqty", global::haxe.lang.Runtime.toString(((int) (k) )))))), "_t", 21301, true));
 					// Probability defaults to 1.0 when the sheet has no probability column for
 					// this slot.
 					if (global::haxe.root.Reflect.hasField(((object) (docEntry) ), ((string) (global::haxe.lang.Runtime.concat("gsx_probability", global::haxe.lang.Runtime.toString(((int) (k) )))) ))) {

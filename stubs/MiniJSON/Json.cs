@@ -4,7 +4,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Text;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace MiniJSON
 {
@@ -16,14 +19,31 @@ namespace MiniJSON
             if (json == null) return null;
             try
             {
-                int i = 0;
-                object value = Parse(json, ref i);
-                SkipSpace(json, ref i);
-                return i == json.Length ? value : null;
+                var reader = new JsonTextReader(new StringReader(json)) { DateParseHandling = DateParseHandling.None, FloatParseHandling = FloatParseHandling.Double };
+                JToken token = JToken.ReadFrom(reader);
+                return reader.Read() ? null : Convert(token);
             }
-            catch (FormatException)
+            catch (JsonReaderException)
             {
                 return null;
+            }
+        }
+
+        private static object Convert(JToken token)
+        {
+            switch (token)
+            {
+                case JObject obj:
+                    var dict = new Dictionary<string, object>();
+                    foreach (JProperty p in obj.Properties()) dict[p.Name] = Convert(p.Value);
+                    return dict;
+                case JArray arr:
+                    var list = new List<object>();
+                    foreach (JToken item in arr) list.Add(Convert(item));
+                    return list;
+                case JValue v when v.Type == JTokenType.Integer: return System.Convert.ToInt64(v.Value, CultureInfo.InvariantCulture);
+                case JValue v when v.Type == JTokenType.Float: return System.Convert.ToDouble(v.Value, CultureInfo.InvariantCulture);
+                default: return ((JValue)token).Value;
             }
         }
 
@@ -73,126 +93,6 @@ namespace MiniJSON
             }
         }
 
-        private static void WriteString(string s, StringBuilder sb)
-        {
-            sb.Append('"');
-            foreach (char c in s)
-            {
-                switch (c)
-                {
-                    case '"': sb.Append("\\\""); break;
-                    case '\\': sb.Append("\\\\"); break;
-                    case '\b': sb.Append("\\b"); break;
-                    case '\f': sb.Append("\\f"); break;
-                    case '\n': sb.Append("\\n"); break;
-                    case '\r': sb.Append("\\r"); break;
-                    case '\t': sb.Append("\\t"); break;
-                    default:
-                        if (c < ' ') sb.Append("\\u").Append(((int)c).ToString("x4"));
-                        else sb.Append(c);
-                        break;
-                }
-            }
-            sb.Append('"');
-        }
-
-        private static void SkipSpace(string s, ref int i)
-        {
-            while (i < s.Length && char.IsWhiteSpace(s[i])) i++;
-        }
-
-        private static object Parse(string s, ref int i)
-        {
-            SkipSpace(s, ref i);
-            if (i >= s.Length) throw new FormatException();
-            char c = s[i];
-            if (c == '{')
-            {
-                var dict = new Dictionary<string, object>();
-                i++;
-                SkipSpace(s, ref i);
-                if (i < s.Length && s[i] == '}') { i++; return dict; }
-                while (true)
-                {
-                    SkipSpace(s, ref i);
-                    if (i >= s.Length || s[i] != '"') throw new FormatException();
-                    string key = ParseString(s, ref i);
-                    SkipSpace(s, ref i);
-                    Expect(s, ref i, ':');
-                    dict[key] = Parse(s, ref i);
-                    SkipSpace(s, ref i);
-                    if (i < s.Length && s[i] == ',') { i++; continue; }
-                    Expect(s, ref i, '}');
-                    return dict;
-                }
-            }
-            if (c == '[')
-            {
-                var list = new List<object>();
-                i++;
-                SkipSpace(s, ref i);
-                if (i < s.Length && s[i] == ']') { i++; return list; }
-                while (true)
-                {
-                    list.Add(Parse(s, ref i));
-                    SkipSpace(s, ref i);
-                    if (i < s.Length && s[i] == ',') { i++; continue; }
-                    Expect(s, ref i, ']');
-                    return list;
-                }
-            }
-            if (c == '"') return ParseString(s, ref i);
-            if (Word(s, ref i, "true")) return true;
-            if (Word(s, ref i, "false")) return false;
-            if (Word(s, ref i, "null")) return null;
-            int start = i;
-            while (i < s.Length && "+-0123456789.eE".IndexOf(s[i]) >= 0) i++;
-            string number = s.Substring(start, i - start);
-            if (long.TryParse(number, NumberStyles.Integer, CultureInfo.InvariantCulture, out long l)) return l;
-            if (double.TryParse(number, NumberStyles.Float, CultureInfo.InvariantCulture, out double d)) return d;
-            throw new FormatException();
-        }
-
-        private static bool Word(string s, ref int i, string word)
-        {
-            if (string.CompareOrdinal(s, i, word, 0, word.Length) != 0) return false;
-            i += word.Length;
-            return true;
-        }
-
-        private static void Expect(string s, ref int i, char c)
-        {
-            if (i >= s.Length || s[i] != c) throw new FormatException();
-            i++;
-        }
-
-        private static string ParseString(string s, ref int i)
-        {
-            var sb = new StringBuilder();
-            i++;
-            while (i < s.Length)
-            {
-                char c = s[i++];
-                if (c == '"') return sb.ToString();
-                if (c != '\\') { sb.Append(c); continue; }
-                if (i >= s.Length) break;
-                char e = s[i++];
-                switch (e)
-                {
-                    case 'b': sb.Append('\b'); break;
-                    case 'f': sb.Append('\f'); break;
-                    case 'n': sb.Append('\n'); break;
-                    case 'r': sb.Append('\r'); break;
-                    case 't': sb.Append('\t'); break;
-                    case 'u':
-                        if (i + 4 > s.Length) throw new FormatException();
-                        sb.Append((char)int.Parse(s.Substring(i, 4), NumberStyles.HexNumber));
-                        i += 4;
-                        break;
-                    default: sb.Append(e); break;
-                }
-            }
-            throw new FormatException();
-        }
+        private static void WriteString(string s, StringBuilder sb) => sb.Append(JsonConvert.ToString(s));
     }
 }

@@ -19,7 +19,7 @@ public static class PlayerPrefsX
     public static int[] GetIntArray(string key)
     {
         string saved = PlayerPrefs.GetString(key);
-        return saved.Length == 0 ? new int[0] : Array.ConvertAll(saved.Split(','), int.Parse);
+        return saved.Length == 0 ? new int[0] : System.Array.ConvertAll(saved.Split(','), int.Parse);
     }
 
     /// <summary>Deletes one key (the helper's own spelling).</summary>
