@@ -1,15 +1,20 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Zaltanix.Core.Game;
 using Zaltanix.Core.Game.Base.Installers;
+using zaltanix.coreserver.engine;
 using Zenject;
 
 /// <summary>
-/// Builds the program's DI context as the start does: a SceneContext holding the project's
-/// installers, run on a fresh engine.
+/// Builds the program's DI context as the start does: the scene's objects (the web call engine, a
+/// SceneContext holding the project's installers) on a fresh engine, with the game server stand-in
+/// answering on loopback.
 /// </summary>
 public static class TestGame
 {
     public static readonly List<string> Log = new List<string>();
+
+    public static GameServer.GameServer Server { get; private set; }
 
     static TestGame()
     {
@@ -20,10 +25,19 @@ public static class TestGame
     {
         EngineLoop.Reset();
         Log.Clear();
+        Server = new GameServer.GameServer();
+        Loopback.Server.Serve("*", null);
+        Loopback.Server.Serve("localhost", Server.Handle);
+
+        new GameObject("WebCallJsonEngine").AddComponent<WebCallJsonEngine>();
         var contextObject = new GameObject("SceneContext");
         var context = contextObject.AddComponent<SceneContext>();
+        context.ScriptableObjectInstallers.Add(Resources.Load<DebugSettings>("DebugSettings"));
         context.Installers.Add(contextObject.AddComponent<DIGameInstaller>());
         context.Run();
         return context.Container;
     }
+
+    /// <summary>Runs frames until the condition holds (a few seconds at most).</summary>
+    public static bool Until(System.Func<bool> condition) => EngineLoop.RunUntil(condition, 3000);
 }

@@ -1,5 +1,6 @@
 // Stand-in for the game engine's JsonUtility: fills the fields the engine serializes (public or
-// [SerializeField], not static, readonly or [NonSerialized]); properties are left alone.
+// [SerializeField], not static, readonly or [NonSerialized]); properties are left alone. A field
+// holding an asset is written as the asset's name under Resources, and loaded from it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,10 +20,6 @@ namespace UnityEngine
 
         public static void FromJsonOverwrite(string json, object objectToOverwrite) => JsonConvert.PopulateObject(json, objectToOverwrite, _settings);
 
-        public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json, _settings);
-
-        public static string ToJson(object obj) => JsonConvert.SerializeObject(obj, _settings);
-
         private class SerializedFieldsResolver : DefaultContractResolver
         {
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)
@@ -32,7 +29,7 @@ namespace UnityEngine
                 {
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (f.IsInitOnly || f.IsNotSerialized || typeof(Object).IsAssignableFrom(f.FieldType)) continue;
+                        if (f.IsInitOnly || f.IsNotSerialized) continue;
                         if (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null) members.Add(f);
                     }
                 }
@@ -44,6 +41,7 @@ namespace UnityEngine
                 JsonProperty property = base.CreateProperty(member, memberSerialization);
                 property.Readable = true;
                 property.Writable = true;
+                if (typeof(Object).IsAssignableFrom(property.PropertyType)) property.Converter = new AssetReference();
                 return property;
             }
 
@@ -51,6 +49,16 @@ namespace UnityEngine
             {
                 return base.CreateProperties(type, MemberSerialization.Fields).Where(p => !p.Ignored).ToList();
             }
+        }
+
+        private class AssetReference : JsonConverter
+        {
+            public override bool CanConvert(Type objectType) => typeof(Object).IsAssignableFrom(objectType);
+
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) =>
+                reader.Value == null ? null : Resources.Load((string)reader.Value, objectType);
+
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) => writer.WriteValue(((Object)value)?.name);
         }
     }
 }

@@ -1,6 +1,7 @@
 // Replacement for the dependency-injection framework (Zenject): bindings, resolution, and injection
 // of fields, properties, [Inject] methods and constructors, private members of base classes
-// included (fields and properties first, then methods). A missing non-optional binding throws.
+// included (fields and properties first, then methods). A missing non-optional binding throws. A
+// component bound to be made by the container is added to a new game object.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -47,6 +48,7 @@ namespace Zenject
         public object Instance;
         public bool HasInstance;
         public bool Single;
+        public bool FromHierarchy;
     }
 
     /// <summary>The fluent binding: To, WithId, AsSingle, AsTransient, FromInstance.</summary>
@@ -75,6 +77,9 @@ namespace Zenject
             b.HasInstance = true;
             b.Concrete = instance.GetType();
         });
+
+        /// <summary>The component of the concrete type that a loaded scene holds, found when resolved.</summary>
+        public ConcreteIdBinderGeneric<TContract> FromComponentInHierarchy() => Each(b => b.FromHierarchy = true);
 
         private ConcreteIdBinderGeneric<TContract> Each(Action<Binding> change)
         {
@@ -188,6 +193,10 @@ namespace Zenject
         private object Produce(Binding binding)
         {
             if (binding.HasInstance) return binding.Instance;
+            if (binding.FromHierarchy)
+            {
+                return UnityEngine.Object.FindObjectOfType(binding.Concrete) ?? throw new ZenjectException("No " + binding.Concrete.Name + " in the loaded scenes");
+            }
             if (!binding.Single) return Instantiate(binding.Concrete);
             if (!_singletons.TryGetValue(binding.Concrete, out object single))
             {

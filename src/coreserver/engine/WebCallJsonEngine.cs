@@ -143,7 +143,7 @@ namespace zaltanix.coreserver.engine
 			}
 		}
 
-		private static bool IsServerReplyError(CallBase call)
+		internal static bool IsServerReplyError(CallBase call)
 		{
 			if (call.result == 1)
 				return false;

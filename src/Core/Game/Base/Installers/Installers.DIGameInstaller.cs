@@ -1,14 +1,22 @@
 using Zaltanix.Core.Analytics;
+using Zaltanix.Core.Game.Server.Engine;
 using Zaltanix.Kernel;
 using Zaltanix.Messaging;
+using zaltanix.coreserver;
+using zaltanix.coreserver.calls;
 using zaltanix.coreserver.controllers;
+using zaltanix.coreserver.downloader;
+using zaltanix.coreserver.engine;
+using zaltanix.json;
+using zaltanix.security;
+using UnityEngine;
 using Zenject;
 
 namespace Zaltanix.Core.Game.Base.Installers
 {
     /// <summary>
     /// Binds the program's systems, models, settings and calls, beside the warehouse, factory and
-    /// debug settings installers.
+    /// debug settings installers. Settings assets are loaded from Resources.
     /// </summary>
     public class DIGameInstaller : MonoInstaller
     {
@@ -20,6 +28,14 @@ namespace Zaltanix.Core.Game.Base.Installers
             Container.Bind<IMessageBusGlobalSubscriber>().To<MessageBusGlobalSubscriber>().AsSingle();
             Container.Bind<ServerTimeController>().AsSingle();
             Container.Bind<IAnalyticsProvider>().To<LogAnalyticsProvider>().AsSingle();
+
+            Container.BindInstance(Resources.Load<CoreServerSettings>("CoreServerSettings"));
+            Container.Bind<IWebCallEngine>().To<WebCallJsonEngine>().FromComponentInHierarchy();
+            Container.Bind<IWebCallScheduler>().To<WebCallDefaultScheduler>().AsSingle();
+            Container.Bind<ISecuritySigner>().To<CallSecuritySigner>().AsSingle();
+            Container.Bind<IJsonSystem>().To<JsonSystem>().AsSingle();
+            Container.Bind<CallFactory>().AsSingle();
+            Container.Bind<IGenericDownloader>().To<GenericDownloader>().AsSingle();
         }
     }
 }
