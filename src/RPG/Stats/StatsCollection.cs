@@ -55,7 +55,7 @@ namespace Zaltanix.RPG.Stats
         public IStat GetStat(StatType statType)
         {
             IStat stat = Stat.NullStat;
-            this.stats.TryGetValue(statType, out stat);
+            if (!this.stats.TryGetValue(statType, out stat)) stat = Stat.NullStat;
 
             return stat;
         }
