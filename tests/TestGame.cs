@@ -38,6 +38,19 @@ public static class TestGame
         return context.Container;
     }
 
+    /// <summary>A task list holding one new task, injected as a scene's objects are, and started.</summary>
+    public static zaltanix.taskmanager.TaskManager RunTask<T>(DiContainer container, System.Action<T> setUp = null) where T : zaltanix.taskmanager.Task
+    {
+        var go = new GameObject(typeof(T).Name);
+        T task = go.AddComponent<T>();
+        setUp?.Invoke(task);
+        var manager = go.AddComponent<zaltanix.taskmanager.TaskManager>();
+        manager.tasks = new zaltanix.taskmanager.Task[] { task };
+        container.InjectGameObject(go);
+        manager.StartTasks();
+        return manager;
+    }
+
     /// <summary>Runs frames until the condition holds (a few seconds at most).</summary>
     public static bool Until(System.Func<bool> condition) => EngineLoop.RunUntil(condition, 3000);
 }

@@ -9,5 +9,6 @@ namespace zaltanix.ui
     public class MenuModel
     {
         public string menuName;
+        public bool isPopup;
     }
 }

@@ -1,14 +1,17 @@
 using System;
 using System.Collections.Generic;
+using zaltanix.corebase;
 using zaltanix.coreserver.engine;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Zenject;
 
 namespace zaltanix.coreserver.calls
 {
     /// <summary>
     /// A server call: the command and parameters sent, and the reply's fields filled back in by the
-    /// web call engine. Subclasses add their parameters and reply fields.
+    /// web call engine. Subclasses add their parameters and the reply fields they read; the other
+    /// fields of a successful reply are the player's data and go into the local player.
     /// </summary>
     public class CallBase
     {
@@ -28,6 +31,9 @@ namespace zaltanix.coreserver.calls
         public int errorCode;
 
         [Inject] private IWebCallEngine _webCallEngine = null;
+        [InjectOptional(Id = "localplayer")] private IGameDynamicModel _localPlayer = null;
+
+        [JsonExtensionData] private IDictionary<string, JToken> _playerData = null;
 
         private Action<CallBase> _onSuccess;
         private Action<CallBase> _onError;
@@ -45,7 +51,13 @@ namespace zaltanix.coreserver.calls
         /// </summary>
         public virtual void ProcessResult()
         {
-            Action<CallBase> callback = WebCallJsonEngine.IsServerReplyError(this) ? _onError : _onSuccess;
+            bool isError = WebCallJsonEngine.IsServerReplyError(this);
+            if (!isError && _localPlayer != null && _playerData != null && _playerData.Count > 0)
+            {
+                _localPlayer.Populate(JsonConvert.SerializeObject(_playerData));
+            }
+
+            Action<CallBase> callback = isError ? _onError : _onSuccess;
             if (callback != null)
             {
                 callback(this);

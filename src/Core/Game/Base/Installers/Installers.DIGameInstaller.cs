@@ -2,13 +2,17 @@ using Zaltanix.Core.Analytics;
 using Zaltanix.Core.Game.Server.Engine;
 using Zaltanix.Kernel;
 using Zaltanix.Messaging;
+using zaltanix.corebase;
+using zaltanix.corebase.user;
 using zaltanix.coreserver;
 using zaltanix.coreserver.calls;
 using zaltanix.coreserver.controllers;
 using zaltanix.coreserver.downloader;
 using zaltanix.coreserver.engine;
 using zaltanix.json;
+using zaltanix.kernel;
 using zaltanix.security;
+using zaltanix.ui;
 using UnityEngine;
 using Zenject;
 
@@ -36,6 +40,20 @@ namespace Zaltanix.Core.Game.Base.Installers
             Container.Bind<IJsonSystem>().To<JsonSystem>().AsSingle();
             Container.Bind<CallFactory>().AsSingle();
             Container.Bind<IGenericDownloader>().To<GenericDownloader>().AsSingle();
+
+            // One UserModel is the local player, with and without its id.
+            Container.Bind<UserModel>().AsSingle();
+            Container.Bind<UserModel>().WithId("localplayer").AsSingle();
+            Container.Bind<IGameDynamicModel>().WithId("localplayer").To<UserModel>().AsSingle();
+            Container.Bind<UserController>().AsSingle();
+            Container.Bind<IGameStaticModel>().To<GameStaticModel>().AsSingle();
+            Container.BindInstance(Resources.Load<GameSettings>("GameSettings"));
+            Container.Bind<ICallUserController>().To<CallUserController>().AsSingle();
+            Container.Bind<ICallGeoIp>().To<CallGeoIp>().AsSingle();
+
+            Container.BindInstance(Resources.Load<KernelSettings>("KernelSettings"));
+            Container.BindInstance(Resources.Load<UISettings>("UISettings"));
+            Container.Bind<MenuController>().AsSingle();
         }
     }
 }

@@ -1,0 +1,37 @@
+using Newtonsoft.Json;
+using UnityEngine;
+
+namespace zaltanix.corebase
+{
+    /// <summary>
+    /// Reads the game data file shipped in Resources (GameData.json); the local user id is kept in
+    /// the device's prefs.
+    /// </summary>
+    public class GameStaticModel : IGameStaticModel
+    {
+        private const string KEY_LOCAL_USER_ID = "LOCAL_USER_ID";
+
+        private class GameData
+        {
+            public ConfigurationStaticModel configuration = new ConfigurationStaticModel();
+        }
+
+        private readonly GameData _data;
+
+        public GameStaticModel()
+        {
+            _data = JsonConvert.DeserializeObject<GameData>(Resources.Load<TextAsset>("GameData").text);
+        }
+
+        public string LocalUserId
+        {
+            get { return PlayerPrefs.GetString(KEY_LOCAL_USER_ID, ""); }
+            set { PlayerPrefs.SetString(KEY_LOCAL_USER_ID, value); }
+        }
+
+        public ConfigurationStaticModel GetConfiguration()
+        {
+            return _data.configuration;
+        }
+    }
+}

@@ -1,0 +1,31 @@
+namespace zaltanix.corebase
+{
+    /// <summary>
+    /// The game's static data, and the user id this device keeps.
+    /// </summary>
+    public interface IGameStaticModel
+    {
+        /// <summary>
+        /// Empty until a registration gives this device a user id.
+        /// </summary>
+        string LocalUserId { get; set; }
+
+        ConfigurationStaticModel GetConfiguration();
+    }
+
+    /// <summary>
+    /// The game's configuration values.
+    /// </summary>
+    public class ConfigurationStaticModel
+    {
+        public bool video_ads_enabled;
+        public int max_daily_video_ads;
+        public string[] video_ad_providers_order = new string[0];
+
+        public string clan_creation_resource;
+        public int clan_creation_resource_amount;
+        public int clan_creation_min_level;
+        public int clan_join_min_hours;
+        public int clan_expel_min_hours;
+    }
+}
