@@ -19,3 +19,31 @@ namespace Zaltanix.Core.Other
     {
     }
 }
+
+namespace Zaltanix.Serialization
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace zaltanix.core.model.party
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace zaltanix.source
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace zaltanix.components.model
+{
+    internal static class NamespaceMarker
+    {
+    }
+}

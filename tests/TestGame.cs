@@ -38,10 +38,27 @@ public static class TestGame
         return context.Container;
     }
 
-    /// <summary>A task list holding one new task, injected as a scene's objects are, and started.</summary>
+    /// <summary>
+    /// Starts the program as the example does: its scenes registered, the boot scene loaded, and
+    /// the game server stand-in answering with the example's replies.
+    /// </summary>
+    public static DiContainer Boot()
+    {
+        EngineLoop.Reset();
+        Log.Clear();
+        Server = new GameServer.GameServer("", System.IO.Path.Combine(System.AppContext.BaseDirectory, "replies"));
+        Loopback.Server.Serve("*", null);
+        Loopback.Server.Serve("localhost", Server.Handle);
+        GameScenes.Register();
+        UnityEngine.SceneManagement.SceneManager.LoadScene(GameScenes.Boot);
+        return Object.FindObjectOfType<SceneContext>().Container;
+    }
+
+    /// <summary>A task list holding one new task (kept across scene loads), injected as a scene's objects are, and started.</summary>
     public static zaltanix.taskmanager.TaskManager RunTask<T>(DiContainer container, System.Action<T> setUp = null) where T : zaltanix.taskmanager.Task
     {
         var go = new GameObject(typeof(T).Name);
+        Object.DontDestroyOnLoad(go);
         T task = go.AddComponent<T>();
         setUp?.Invoke(task);
         var manager = go.AddComponent<zaltanix.taskmanager.TaskManager>();

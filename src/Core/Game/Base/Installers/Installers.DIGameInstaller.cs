@@ -54,6 +54,8 @@ namespace Zaltanix.Core.Game.Base.Installers
             Container.BindInstance(Resources.Load<KernelSettings>("KernelSettings"));
             Container.BindInstance(Resources.Load<UISettings>("UISettings"));
             Container.Bind<MenuController>().AsSingle();
+            Container.Bind<zaltanix.kernel.Kernel>().FromComponentInHierarchy();
+            Container.Bind<RestartManager>().FromComponentInHierarchy();
         }
     }
 }
