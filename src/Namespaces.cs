@@ -47,3 +47,10 @@ namespace zaltanix.components.model
     {
     }
 }
+
+namespace zaltanix.coreserver.calls.buildingservice
+{
+    internal static class NamespaceMarker
+    {
+    }
+}

@@ -14,6 +14,7 @@ namespace zaltanix.corebase
         private class GameData
         {
             public ConfigurationStaticModel configuration = new ConfigurationStaticModel();
+            public ItemStaticModel[] items = new ItemStaticModel[0];
         }
 
         private readonly GameData _data;
@@ -32,6 +33,11 @@ namespace zaltanix.corebase
         public ConfigurationStaticModel GetConfiguration()
         {
             return _data.configuration;
+        }
+
+        public ItemStaticModel GetItem(string templateId)
+        {
+            return System.Array.Find(_data.items, item => item.id == templateId);
         }
     }
 }

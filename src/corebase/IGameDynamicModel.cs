@@ -9,5 +9,16 @@ namespace zaltanix.corebase
         /// Takes the fields of a server reply (JSON) that belong to the player's data.
         /// </summary>
         void Populate(string json);
+
+        /// <summary>
+        /// The saved data of an item; null for an id the player does not have.
+        /// </summary>
+        ItemDynamicModel GetItem(string id);
+        void SetItem(string id, ItemDynamicModel data);
+
+        /// <summary>
+        /// The saved data of an inventory; null for an id the player does not have.
+        /// </summary>
+        InventoryDynamicModel GetInventory(string id);
     }
 }

@@ -11,6 +11,11 @@ namespace zaltanix.corebase
         string LocalUserId { get; set; }
 
         ConfigurationStaticModel GetConfiguration();
+
+        /// <summary>
+        /// The item template; null for an unknown id.
+        /// </summary>
+        ItemStaticModel GetItem(string templateId);
     }
 
     /// <summary>

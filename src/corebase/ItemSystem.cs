@@ -120,12 +120,6 @@ namespace zaltanix.corebase
             if (currentResourceAmount < itemCrafted.GetCraftingCost())
                 return ErrorCodes.ItemsCraftingNotEnoughResources;
 
-            //executando a rotina de crafting do item
-            //Gasta o dinheiro 
-            int workingCost = itemCrafted.GetCraftingCost();
-            userController.AddResourceAmount(itemCrafted.GetCraftingCurrency(), -workingCost);
-            int newResourceAmount = userController.GetResourceAmount(itemCrafted.GetCraftingCurrency());
-
             //Gasta os items
             string[] craftingMaterials = itemCrafted.Template.CraftingMaterials;
             // A recipe whose first material contains "none" (any case) is rejected. The list needs
@@ -146,6 +140,12 @@ namespace zaltanix.corebase
                 if (item.Quantity < craftingAmountMaterials[i])
                     return ErrorCodes.ItemsCraftingInsufficientItems;
             }
+
+            //executando a rotina de crafting do item
+            //Gasta o dinheiro 
+            int workingCost = itemCrafted.GetCraftingCost();
+            userController.AddResourceAmount(itemCrafted.GetCraftingCurrency(), -workingCost);
+            int newResourceAmount = userController.GetResourceAmount(itemCrafted.GetCraftingCurrency());
 
             //Faz a operação
             Dictionary<string, int> usedMaterials = new Dictionary<string, int>();

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using UniRx;
+using zaltanix.core.model.character;
 using zaltanix.json;
 using Zenject;
 
@@ -13,6 +14,7 @@ namespace zaltanix.corebase.user
     public class UserModel : IGameDynamicModel
     {
         [Inject] private IJsonSystem _json = null;
+        [Inject] private PlayerModels _models = null;
 
         public string id_user = "";
         public string clanId = "";
@@ -22,6 +24,9 @@ namespace zaltanix.corebase.user
         public int funnel = -1;
         public int first_session;
         public Dictionary<string, ReactiveProperty<int>> resources = new Dictionary<string, ReactiveProperty<int>>();
+        public CharacterDynamicModel character = new CharacterDynamicModel();
+        public Dictionary<string, ItemDynamicModel> items = new Dictionary<string, ItemDynamicModel>();
+        public Dictionary<string, InventoryDynamicModel> inventories = new Dictionary<string, InventoryDynamicModel>();
 
         [JsonIgnore]
         public string Id
@@ -29,9 +34,34 @@ namespace zaltanix.corebase.user
             get { return id_user; }
         }
 
+        /// <summary>
+        /// Takes the reply's player data, then registers the models built over it.
+        /// </summary>
         public void Populate(string json)
         {
             _json.PopulateObject(json, this);
+            _models.Refresh(this);
+        }
+
+        public ItemDynamicModel GetItem(string id)
+        {
+            return Find(items, id);
+        }
+
+        public void SetItem(string id, ItemDynamicModel data)
+        {
+            items[id] = data;
+        }
+
+        public InventoryDynamicModel GetInventory(string id)
+        {
+            return Find(inventories, id);
+        }
+
+        private static T Find<T>(Dictionary<string, T> models, string id) where T : class
+        {
+            T model;
+            return id != null && models.TryGetValue(id, out model) ? model : null;
         }
     }
 }

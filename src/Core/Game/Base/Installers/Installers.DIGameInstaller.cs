@@ -1,11 +1,15 @@
 using Zaltanix.Core.Analytics;
+using Zaltanix.Core.Game.Base.Warehouses;
 using Zaltanix.Core.Game.Server.Engine;
 using Zaltanix.Kernel;
 using Zaltanix.Messaging;
+using zaltanix.core.model.character;
 using zaltanix.corebase;
 using zaltanix.corebase.user;
 using zaltanix.coreserver;
 using zaltanix.coreserver.calls;
+using zaltanix.coreserver.calls.call;
+using zaltanix.coreserver.calls.inventoryService;
 using zaltanix.coreserver.controllers;
 using zaltanix.coreserver.downloader;
 using zaltanix.coreserver.engine;
@@ -50,6 +54,19 @@ namespace Zaltanix.Core.Game.Base.Installers
             Container.BindInstance(Resources.Load<GameSettings>("GameSettings"));
             Container.Bind<ICallUserController>().To<CallUserController>().AsSingle();
             Container.Bind<ICallGeoIp>().To<CallGeoIp>().AsSingle();
+
+            Container.Bind<PlayerModels>().AsSingle();
+            Container.Bind<IWarehouse<Item>>().To<Warehouse<Item>>().AsSingle();
+            Container.Bind<IWarehouse<Inventory>>().To<Warehouse<Inventory>>().AsSingle();
+            Container.Bind<IWarehouse<Character>>().To<Warehouse<Character>>().AsSingle();
+            Container.Bind<Item>().AsTransient();
+            Container.Bind<ItemDynamicModel>().AsTransient();
+            Container.Bind<ItemSystem>().AsSingle();
+            Container.Bind<CallCraftItem>().AsTransient();
+            Container.Bind<CallImproveItem>().AsTransient();
+            Container.Bind<CallMove>().AsTransient();
+            Container.Bind<CallSwap>().AsTransient();
+            Container.Bind<CallRemove>().AsTransient();
 
             Container.BindInstance(Resources.Load<KernelSettings>("KernelSettings"));
             Container.BindInstance(Resources.Load<UISettings>("UISettings"));
