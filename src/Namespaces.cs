@@ -54,3 +54,17 @@ namespace zaltanix.coreserver.calls.buildingservice
     {
     }
 }
+
+namespace zaltanix.corebase.utils
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace zaltanix.warehouses
+{
+    internal static class NamespaceMarker
+    {
+    }
+}

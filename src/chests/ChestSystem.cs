@@ -305,7 +305,9 @@ namespace zaltanix.chests
 			int premiumQuantity = resourcesWarehouse.GetPremium();
 
 			TimeSpan timeLeft;
-			int chestPrice = GetOpenInstantlyPriceQuantity(chestModel, out timeLeft);
+			// A closed chest of the player is priced by its template's opening time.
+			ChestModel playerChest = _chestWarehouse.Find(chestModel.id);
+			int chestPrice = playerChest != null ? GetOpenInstantlyPriceQuantity(playerChest, out timeLeft) : GetOpenInstantlyPriceQuantity(chestModel, out timeLeft);
 			if (premiumQuantity < chestPrice)
 			{
 				return false;

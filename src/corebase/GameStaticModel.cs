@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using zaltanix.chests;
 using UnityEngine;
 
 namespace zaltanix.corebase
@@ -15,6 +16,7 @@ namespace zaltanix.corebase
         {
             public ConfigurationStaticModel configuration = new ConfigurationStaticModel();
             public ItemStaticModel[] items = new ItemStaticModel[0];
+            public ChestStaticModel[] chests = new ChestStaticModel[0];
         }
 
         private readonly GameData _data;
@@ -38,6 +40,11 @@ namespace zaltanix.corebase
         public ItemStaticModel GetItem(string templateId)
         {
             return System.Array.Find(_data.items, item => item.id == templateId);
+        }
+
+        public ChestStaticModel GetChest(string templateId)
+        {
+            return System.Array.Find(_data.chests, chest => chest.id == templateId);
         }
     }
 }

@@ -20,5 +20,20 @@ namespace zaltanix.corebase
         /// The saved data of an inventory; null for an id the player does not have.
         /// </summary>
         InventoryDynamicModel GetInventory(string id);
+
+        /// <summary>
+        /// A free chest by its id; null when there is none.
+        /// </summary>
+        zaltanix.chests.ChestDynamicModel GetFreeChest(string id);
+
+        /// <summary>
+        /// Removes the free chest of that id.
+        /// </summary>
+        void RemoveFreeChest(string index);
+
+        /// <summary>
+        /// Removes the chest at that index of the player's chests.
+        /// </summary>
+        void RemovePlayerChest(string index);
     }
 }

@@ -16,6 +16,11 @@ namespace zaltanix.corebase
         /// The item template; null for an unknown id.
         /// </summary>
         ItemStaticModel GetItem(string templateId);
+
+        /// <summary>
+        /// The chest template; null for an unknown id.
+        /// </summary>
+        zaltanix.chests.ChestStaticModel GetChest(string templateId);
     }
 
     /// <summary>
@@ -32,5 +37,12 @@ namespace zaltanix.corebase
         public int clan_creation_min_level;
         public int clan_join_min_hours;
         public int clan_expel_min_hours;
+
+        public string premium_resource;
+
+        /// <summary>
+        /// Premium given for one unit of each resource ("time" in seconds).
+        /// </summary>
+        public System.Collections.Generic.Dictionary<string, float> premium_conversion = new System.Collections.Generic.Dictionary<string, float>();
     }
 }

@@ -1,3 +1,4 @@
+using zaltanix.chests;
 using zaltanix.core.model.character;
 using zaltanix.corebase.user;
 using Zaltanix.Core.Game.Base.Warehouses;
@@ -6,8 +7,8 @@ using Zenject;
 namespace zaltanix.corebase
 {
     /// <summary>
-    /// Keeps the warehouses in step with the local player's data: each item, inventory and the
-    /// player's character is registered, or moved onto the data that arrived for it.
+    /// Keeps the warehouses in step with the local player's data: each item, inventory and chest
+    /// and the player's character is registered, or moved onto the data that arrived for it.
     /// </summary>
     public class PlayerModels
     {
@@ -16,6 +17,7 @@ namespace zaltanix.corebase
         [Inject] private IWarehouse<Item> _items = null;
         [Inject] private IWarehouse<Inventory> _inventories = null;
         [Inject] private IWarehouse<Character> _characters = null;
+        [Inject] private IWarehouse<ChestModel> _chests = null;
 
         public void Refresh(UserModel player)
         {
@@ -48,6 +50,11 @@ namespace zaltanix.corebase
                 {
                     inventory.Init(pair.Value);
                 }
+            }
+
+            foreach (ChestDynamicModel chest in player.chests.Values)
+            {
+                _chests.Register(chest.id, new ChestModel(chest, _gameData.GetChest(chest.templateId)));
             }
 
             if (!string.IsNullOrEmpty(player.id_user))

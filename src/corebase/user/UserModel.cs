@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using UniRx;
+using zaltanix.chests;
 using zaltanix.core.model.character;
 using zaltanix.json;
 using Zenject;
@@ -27,6 +28,12 @@ namespace zaltanix.corebase.user
         public CharacterDynamicModel character = new CharacterDynamicModel();
         public Dictionary<string, ItemDynamicModel> items = new Dictionary<string, ItemDynamicModel>();
         public Dictionary<string, InventoryDynamicModel> inventories = new Dictionary<string, InventoryDynamicModel>();
+
+        /// <summary>
+        /// The player's chests by their index, and the free chests by their id.
+        /// </summary>
+        public Dictionary<string, ChestDynamicModel> chests = new Dictionary<string, ChestDynamicModel>();
+        public Dictionary<string, ChestDynamicModel> freeChests = new Dictionary<string, ChestDynamicModel>();
 
         [JsonIgnore]
         public string Id
@@ -56,6 +63,21 @@ namespace zaltanix.corebase.user
         public InventoryDynamicModel GetInventory(string id)
         {
             return Find(inventories, id);
+        }
+
+        public ChestDynamicModel GetFreeChest(string id)
+        {
+            return Find(freeChests, id);
+        }
+
+        public void RemoveFreeChest(string index)
+        {
+            freeChests.Remove(index);
+        }
+
+        public void RemovePlayerChest(string index)
+        {
+            chests.Remove(index);
         }
 
         private static T Find<T>(Dictionary<string, T> models, string id) where T : class

@@ -3,6 +3,8 @@ using Zaltanix.Core.Game.Base.Warehouses;
 using Zaltanix.Core.Game.Server.Engine;
 using Zaltanix.Kernel;
 using Zaltanix.Messaging;
+using zaltanix.buildings;
+using zaltanix.chests;
 using zaltanix.core.model.character;
 using zaltanix.corebase;
 using zaltanix.corebase.user;
@@ -15,6 +17,7 @@ using zaltanix.coreserver.downloader;
 using zaltanix.coreserver.engine;
 using zaltanix.json;
 using zaltanix.kernel;
+using zaltanix.resources;
 using zaltanix.security;
 using zaltanix.ui;
 using UnityEngine;
@@ -67,6 +70,11 @@ namespace Zaltanix.Core.Game.Base.Installers
             Container.Bind<CallMove>().AsTransient();
             Container.Bind<CallSwap>().AsTransient();
             Container.Bind<CallRemove>().AsTransient();
+
+            Container.Bind<IWarehouse<ChestModel>>().To<Warehouse<ChestModel>>().AsSingle();
+            Container.Bind<ResourcesWarehouse>().AsSingle();
+            Container.Bind<BuildingsController>().AsSingle();
+            Container.Bind<ChestSystem>().AsSingle();
 
             Container.BindInstance(Resources.Load<KernelSettings>("KernelSettings"));
             Container.BindInstance(Resources.Load<UISettings>("UISettings"));
