@@ -2,13 +2,15 @@ using zaltanix.chests;
 using zaltanix.core.model.character;
 using zaltanix.corebase.user;
 using Zaltanix.Core.Game.Base.Warehouses;
+using Zaltanix.Frameworks.Clans.Model;
 using Zenject;
 
 namespace zaltanix.corebase
 {
     /// <summary>
     /// Keeps the warehouses in step with the local player's data: each item, inventory and chest
-    /// and the player's character is registered, or moved onto the data that arrived for it.
+    /// and the player's character is registered, or moved onto the data that arrived for it. The
+    /// clan system registers the new clans; those already registered are moved onto their new data.
     /// </summary>
     public class PlayerModels
     {
@@ -18,6 +20,7 @@ namespace zaltanix.corebase
         [Inject] private IWarehouse<Inventory> _inventories = null;
         [Inject] private IWarehouse<Character> _characters = null;
         [Inject] private IWarehouse<ChestModel> _chests = null;
+        [Inject] private IWarehouse<IClan> _clans = null;
 
         public void Refresh(UserModel player)
         {
@@ -56,6 +59,17 @@ namespace zaltanix.corebase
             {
                 _chests.Register(chest.id, new ChestModel(chest, _gameData.GetChest(chest.templateId)));
             }
+
+            foreach (var pair in player.clans)
+            {
+                IClan clan = _clans.Find(pair.Key);
+                if (clan != null)
+                {
+                    clan.AssociateWith(pair.Value);
+                }
+            }
+
+            _container.Resolve<IClanSystem>().RefreshWarehouses();
 
             if (!string.IsNullOrEmpty(player.id_user))
             {

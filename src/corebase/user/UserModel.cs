@@ -4,6 +4,7 @@ using UniRx;
 using zaltanix.chests;
 using zaltanix.core.model.character;
 using zaltanix.json;
+using Zaltanix.Frameworks.Clans.Model;
 using Zenject;
 
 namespace zaltanix.corebase.user
@@ -12,7 +13,7 @@ namespace zaltanix.corebase.user
     /// The local player: the data the server sends for the user, refreshed by each reply that
     /// carries it.
     /// </summary>
-    public class UserModel : IGameDynamicModel
+    public class UserModel : IGameDynamicModel, IClansContainer
     {
         [Inject] private IJsonSystem _json = null;
         [Inject] private PlayerModels _models = null;
@@ -34,6 +35,7 @@ namespace zaltanix.corebase.user
         /// </summary>
         public Dictionary<string, ChestDynamicModel> chests = new Dictionary<string, ChestDynamicModel>();
         public Dictionary<string, ChestDynamicModel> freeChests = new Dictionary<string, ChestDynamicModel>();
+        public Dictionary<string, ClanDynamicModel> clans = new Dictionary<string, ClanDynamicModel>();
 
         [JsonIgnore]
         public string Id
@@ -78,6 +80,17 @@ namespace zaltanix.corebase.user
         public void RemovePlayerChest(string index)
         {
             chests.Remove(index);
+        }
+
+        [JsonIgnore]
+        public IEnumerable<string> Clans
+        {
+            get { return clans.Keys; }
+        }
+
+        public ClanDynamicModel GetClan(string id)
+        {
+            return Find(clans, id);
         }
 
         private static T Find<T>(Dictionary<string, T> models, string id) where T : class

@@ -45,6 +45,17 @@ namespace zaltanix.coreserver.calls
             _webCallEngine.AddNewCall(this);
         }
 
+        protected void Set(string name, object value)
+        {
+            callParameters[name] = value;
+        }
+
+        protected T Get<T>(string name)
+        {
+            object value;
+            return callParameters.TryGetValue(name, out value) ? (T)value : default(T);
+        }
+
         /// <summary>
         /// Calls back error when the reply is a server error, as the web call engine judges it,
         /// and success otherwise.

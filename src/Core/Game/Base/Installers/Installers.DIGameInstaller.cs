@@ -1,6 +1,9 @@
 using Zaltanix.Core.Analytics;
 using Zaltanix.Core.Game.Base.Warehouses;
 using Zaltanix.Core.Game.Server.Engine;
+using Zaltanix.Frameworks.Clans.Calls;
+using Zaltanix.Frameworks.Clans.Model;
+using Zaltanix.Frameworks.Clans.Systems;
 using Zaltanix.Kernel;
 using Zaltanix.Messaging;
 using zaltanix.buildings;
@@ -75,6 +78,19 @@ namespace Zaltanix.Core.Game.Base.Installers
             Container.Bind<ResourcesWarehouse>().AsSingle();
             Container.Bind<BuildingsController>().AsSingle();
             Container.Bind<ChestSystem>().AsSingle();
+
+            Container.BindInterfacesAndSelfTo<ClanSystem>().AsSingle();
+            Container.Bind<IWarehouse<IClan>>().To<Warehouse<IClan>>().AsSingle();
+            Container.Bind<IClan>().To<Clan>().AsTransient();
+            Container.Bind<ClanFactory>().AsSingle();
+            Container.Bind<CallCreateClan.Factory>().AsSingle();
+            Container.Bind<CallJoinClan.Factory>().AsSingle();
+            Container.Bind<CallFindClan.Factory>().AsSingle();
+            Container.Bind<CallFindClanSuggestions.Factory>().AsSingle();
+            Container.Bind<CallGetClanInfo.Factory>().AsSingle();
+            Container.Bind<CallKickPlayerFromClan.Factory>().AsSingle();
+            Container.Bind<CallLeaveClan.Factory>().AsSingle();
+            Container.Bind<CallUpdateClanDetails.Factory>().AsSingle();
 
             Container.BindInstance(Resources.Load<KernelSettings>("KernelSettings"));
             Container.BindInstance(Resources.Load<UISettings>("UISettings"));
