@@ -87,6 +87,7 @@ public static class GameScenes
         var context = contextObject.AddComponent<SceneContext>();
         context.ScriptableObjectInstallers.Add(Resources.Load<DebugSettings>("DebugSettings"));
         context.Installers.Add(contextObject.AddComponent<DIGameInstaller>());
+        context.Installers.Add(contextObject.AddComponent<DIFactoriesInstaller>());
 
         foreach (GameObject persistent in new[] { kernelObject, restartObject, restart.inactivityTasks.gameObject, loadingObject, engineObject, contextObject })
         {

@@ -68,3 +68,10 @@ namespace zaltanix.warehouses
     {
     }
 }
+
+namespace zaltanix.coreserver.enums
+{
+    internal static class NamespaceMarker
+    {
+    }
+}

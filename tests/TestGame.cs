@@ -21,7 +21,7 @@ public static class TestGame
         Application.logMessageReceived += (text, stack, type) => Log.Add(text);
     }
 
-    public static DiContainer Start()
+    public static DiContainer Start(System.Action beforeRun = null)
     {
         EngineLoop.Reset();
         Log.Clear();
@@ -29,11 +29,15 @@ public static class TestGame
         Loopback.Server.Serve("*", null);
         Loopback.Server.Serve("localhost", Server.Handle);
 
+        UnityEngine.Purchasing.StoreStandIn.Reset();
         new GameObject("WebCallJsonEngine").AddComponent<WebCallJsonEngine>();
+        new GameObject("RestartManager").AddComponent<zaltanix.kernel.RestartManager>();
         var contextObject = new GameObject("SceneContext");
         var context = contextObject.AddComponent<SceneContext>();
         context.ScriptableObjectInstallers.Add(Resources.Load<DebugSettings>("DebugSettings"));
         context.Installers.Add(contextObject.AddComponent<DIGameInstaller>());
+        context.Installers.Add(contextObject.AddComponent<DIFactoriesInstaller>());
+        beforeRun?.Invoke();
         context.Run();
         return context.Container;
     }
@@ -45,6 +49,7 @@ public static class TestGame
     public static DiContainer Boot()
     {
         EngineLoop.Reset();
+        UnityEngine.Purchasing.StoreStandIn.Reset();
         Log.Clear();
         Server = new GameServer.GameServer("", System.IO.Path.Combine(System.AppContext.BaseDirectory, "replies"));
         Loopback.Server.Serve("*", null);

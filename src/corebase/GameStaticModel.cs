@@ -1,5 +1,7 @@
 using Newtonsoft.Json;
+using System.Collections.Generic;
 using zaltanix.chests;
+using zaltanix.inapp;
 using UnityEngine;
 
 namespace zaltanix.corebase
@@ -17,6 +19,7 @@ namespace zaltanix.corebase
             public ConfigurationStaticModel configuration = new ConfigurationStaticModel();
             public ItemStaticModel[] items = new ItemStaticModel[0];
             public ChestStaticModel[] chests = new ChestStaticModel[0];
+            public InAppStaticModel[] inapps = new InAppStaticModel[0];
         }
 
         private readonly GameData _data;
@@ -45,6 +48,16 @@ namespace zaltanix.corebase
         public ChestStaticModel GetChest(string templateId)
         {
             return System.Array.Find(_data.chests, chest => chest.id == templateId);
+        }
+
+        public IEnumerable<InAppStaticModel> GetInApps()
+        {
+            return _data.inapps;
+        }
+
+        public InAppStaticModel GetInApp(string id)
+        {
+            return System.Array.Find(_data.inapps, inApp => inApp.id == id);
         }
     }
 }

@@ -35,5 +35,12 @@ namespace zaltanix.corebase
         /// Removes the chest at that index of the player's chests.
         /// </summary>
         void RemovePlayerChest(string index);
+
+        /// <summary>
+        /// The ids of the sales the player is offered.
+        /// </summary>
+        System.Collections.Generic.IEnumerable<string> Sales { get; }
+        Zaltanix.Core.Game.Base.Model.Sales.SaleDynamicModel GetSale(string id);
+        void RemoveSale(string id);
     }
 }

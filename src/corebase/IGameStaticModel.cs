@@ -21,6 +21,13 @@ namespace zaltanix.corebase
         /// The chest template; null for an unknown id.
         /// </summary>
         zaltanix.chests.ChestStaticModel GetChest(string templateId);
+
+        System.Collections.Generic.IEnumerable<zaltanix.inapp.InAppStaticModel> GetInApps();
+
+        /// <summary>
+        /// The in-app of that id; null for an unknown id.
+        /// </summary>
+        zaltanix.inapp.InAppStaticModel GetInApp(string id);
     }
 
     /// <summary>

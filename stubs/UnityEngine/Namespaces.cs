@@ -1,11 +1,6 @@
-// Stand-in for the game engine's UI and purchasing namespaces, which NativeInApp.cs names in its
-// usings; nothing in them is called yet.
+// Stand-in for the game engine's UI namespace, which NativeInApp.cs names in its usings; nothing in
+// it is called.
 namespace UnityEngine.UI
-{
-    internal static class NamespaceMarker { }
-}
-
-namespace UnityEngine.Purchasing
 {
     internal static class NamespaceMarker { }
 }

@@ -4,6 +4,7 @@ using UniRx;
 using zaltanix.chests;
 using zaltanix.core.model.character;
 using zaltanix.json;
+using Zaltanix.Core.Game.Base.Model.Sales;
 using Zaltanix.Frameworks.Clans.Model;
 using Zenject;
 
@@ -36,6 +37,7 @@ namespace zaltanix.corebase.user
         public Dictionary<string, ChestDynamicModel> chests = new Dictionary<string, ChestDynamicModel>();
         public Dictionary<string, ChestDynamicModel> freeChests = new Dictionary<string, ChestDynamicModel>();
         public Dictionary<string, ClanDynamicModel> clans = new Dictionary<string, ClanDynamicModel>();
+        public Dictionary<string, SaleDynamicModel> sales = new Dictionary<string, SaleDynamicModel>();
 
         [JsonIgnore]
         public string Id
@@ -91,6 +93,22 @@ namespace zaltanix.corebase.user
         public ClanDynamicModel GetClan(string id)
         {
             return Find(clans, id);
+        }
+
+        [JsonIgnore]
+        public IEnumerable<string> Sales
+        {
+            get { return sales.Keys; }
+        }
+
+        public SaleDynamicModel GetSale(string id)
+        {
+            return Find(sales, id);
+        }
+
+        public void RemoveSale(string id)
+        {
+            sales.Remove(id);
         }
 
         private static T Find<T>(Dictionary<string, T> models, string id) where T : class

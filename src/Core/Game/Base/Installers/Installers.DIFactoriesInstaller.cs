@@ -4,12 +4,14 @@ using Zenject;
 namespace Zaltanix.Core.Game.Base.Installers
 {
     /// <summary>
-    /// Binds nothing, so adding this installer registers no factories.
+    /// Binds the model factories and what they create.
     /// </summary>
     public class DIFactoriesInstaller : MonoInstaller
     {
         public override void InstallBindings()
         {
+            Container.Bind<IncrementalSaleFactory>().AsSingle();
+            Container.Bind<IIncrementalSale>().To<IncrementalSale>().AsTransient();
         }
     }
 }

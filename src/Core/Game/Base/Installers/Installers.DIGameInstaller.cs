@@ -1,5 +1,8 @@
 using Zaltanix.Core.Analytics;
+using Zaltanix.Core.Game.Base.Model.Sales;
 using Zaltanix.Core.Game.Base.Warehouses;
+using Zaltanix.Core.Game.Funnel;
+using Zaltanix.Core.Game.Server.Calls.InApp.Sales;
 using Zaltanix.Core.Game.Server.Engine;
 using Zaltanix.Frameworks.Clans.Calls;
 using Zaltanix.Frameworks.Clans.Model;
@@ -14,11 +17,13 @@ using zaltanix.corebase.user;
 using zaltanix.coreserver;
 using zaltanix.coreserver.calls;
 using zaltanix.coreserver.calls.call;
+using zaltanix.coreserver.calls.inapp;
 using zaltanix.coreserver.calls.inventoryService;
 using zaltanix.coreserver.controllers;
 using zaltanix.coreserver.downloader;
 using zaltanix.coreserver.engine;
 using zaltanix.json;
+using zaltanix.inapp;
 using zaltanix.kernel;
 using zaltanix.resources;
 using zaltanix.security;
@@ -91,6 +96,21 @@ namespace Zaltanix.Core.Game.Base.Installers
             Container.Bind<CallKickPlayerFromClan.Factory>().AsSingle();
             Container.Bind<CallLeaveClan.Factory>().AsSingle();
             Container.Bind<CallUpdateClanDetails.Factory>().AsSingle();
+
+            Container.BindInterfacesAndSelfTo<NativeInAppSystem>().AsSingle();
+            Container.BindInterfacesAndSelfTo<InAppSystem>().AsSingle();
+            Container.BindInterfacesAndSelfTo<InGameSystem>().AsSingle();
+            Container.BindInterfacesAndSelfTo<SalesSystem>().AsSingle();
+            Container.BindInstance(Resources.Load<AnalyticsSettings>("AnalyticsSettings"));
+            Container.Bind<FunnelSystem>().AsSingle();
+            Container.Bind<IWarehouse<ISale>>().To<Warehouse<ISale>>().AsSingle();
+            Container.Bind<ISale>().To<Sale>().AsTransient();
+            Container.Bind<SaleFactory>().AsSingle();
+            Container.Bind<CallInApp>().AsTransient();
+            Container.Bind<CallInGame>().AsTransient();
+            Container.Bind<CallTestTid>().AsTransient();
+            Container.Bind<CallTestTid.Factory>().AsSingle();
+            Container.Bind<CallRefreshSales.Factory>().AsSingle();
 
             Container.BindInstance(Resources.Load<KernelSettings>("KernelSettings"));
             Container.BindInstance(Resources.Load<UISettings>("UISettings"));
