@@ -1,5 +1,5 @@
-// The host's part: the objects the boot and main scenes would hold, registered with the engine
-// stand-in. The persistent ones (the kernel and its boot tasks, the restart manager and its task
+// The host's part: the objects the boot and main scenes would hold (the main scene holds the video
+// ad system with its provider), registered with the engine stand-in. The persistent ones (the kernel and its boot tasks, the restart manager and its task
 // lists, the loading screen, the web call engine, the DI context) are made once and kept across
 // scene loads.
 using System;
@@ -13,6 +13,7 @@ using zaltanix.coreserver.engine;
 using zaltanix.kernel;
 using zaltanix.taskmanager;
 using zaltanix.ui;
+using zaltanix.video;
 using Zenject;
 using Object = UnityEngine.Object;
 
@@ -52,8 +53,13 @@ public static class GameScenes
 
     private static void BuildMain()
     {
+        var videoObject = new GameObject("VideoAdSystem");
+        var videoAds = videoObject.AddComponent<VideoAdSystem>();
+        videoAds.adProviders = new VideoAdProvider[] { videoObject.AddComponent<IronSourceVideoProvider>() };
+
         var controller = new GameObject("MainSceneController").AddComponent<SceneController>();
-        controller.enterTasks = Tasks(controller.gameObject, Task<TaskEnableInactivityCheck>(controller.gameObject));
+        controller.enterTasks = Tasks(controller.gameObject, Task<TaskEnableInactivityCheck>(controller.gameObject),
+            Task<TaskInitVideoAds>(controller.gameObject), Task<TaskPreloadVideoAd>(controller.gameObject));
 
         var menu = new GameObject("MainMenu");
         menu.AddComponent<UIElement>();

@@ -50,6 +50,7 @@ public static class TestGame
     {
         EngineLoop.Reset();
         UnityEngine.Purchasing.StoreStandIn.Reset();
+        IronSource.ResetStandIn();
         Log.Clear();
         Server = new GameServer.GameServer("", System.IO.Path.Combine(System.AppContext.BaseDirectory, "replies"));
         Loopback.Server.Serve("*", null);

@@ -28,6 +28,7 @@ using zaltanix.kernel;
 using zaltanix.resources;
 using zaltanix.security;
 using zaltanix.ui;
+using zaltanix.video;
 using UnityEngine;
 using Zenject;
 
@@ -111,6 +112,9 @@ namespace Zaltanix.Core.Game.Base.Installers
             Container.Bind<CallTestTid>().AsTransient();
             Container.Bind<CallTestTid.Factory>().AsSingle();
             Container.Bind<CallRefreshSales.Factory>().AsSingle();
+
+            Container.Bind<VideoAdSystem>().FromComponentInHierarchy();
+            Container.BindInstance(Resources.Load<IronSourceSettings>("IronSourceSettings"));
 
             Container.BindInstance(Resources.Load<KernelSettings>("KernelSettings"));
             Container.BindInstance(Resources.Load<UISettings>("UISettings"));
