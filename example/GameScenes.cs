@@ -1,7 +1,7 @@
-// The host's part: the objects the boot and main scenes would hold (the main scene holds the video
-// ad system with its provider), registered with the engine stand-in. The persistent ones (the kernel and its boot tasks, the restart manager and its task
-// lists, the loading screen, the web call engine, the DI context) are made once and kept across
-// scene loads.
+// The host's part: the objects the boot and main scenes would hold, registered with the engine
+// stand-in. The persistent ones (the kernel and its boot tasks, the restart manager and its task
+// lists, the loading screen, the web call engine, the local notifications, the DI context) are made
+// once and kept across scene loads; the main scene holds the video ad system with its provider.
 using System;
 using DoozyUI;
 using UnityEngine;
@@ -11,6 +11,7 @@ using Zaltanix.Core.Game.Base.Installers;
 using zaltanix.corebase;
 using zaltanix.coreserver.engine;
 using zaltanix.kernel;
+using zaltanix.localpushnotification;
 using zaltanix.taskmanager;
 using zaltanix.ui;
 using zaltanix.video;
@@ -89,13 +90,24 @@ public static class GameScenes
         var engineObject = new GameObject("WebCallJsonEngine");
         engineObject.AddComponent<WebCallJsonEngine>();
 
+        var pushObject = new GameObject("LocalPushNotificationApi");
+        var push = pushObject.AddComponent<LocalPushNotificationApi>();
+        push.playNotifications = new[]
+        {
+            new LocalPushNotificationApi.PlayNotification { daysWithoutPlaying = 1, titleKey = "PLAY_REMINDER_TITLE", tickerKey = "PLAY_REMINDER_TICKER", trackingType = "play_1" },
+        };
+        push.wakeUpNotifications = new[]
+        {
+            new LocalPushNotificationApi.WakeUpNotification { daysFromRegister = 1, hour = 19, titleKey = "WAKEUP_TITLE", tickerKey = "WAKEUP_TICKER", trackingType = "wakeup_1" },
+        };
+
         var contextObject = new GameObject("SceneContext");
         var context = contextObject.AddComponent<SceneContext>();
         context.ScriptableObjectInstallers.Add(Resources.Load<DebugSettings>("DebugSettings"));
         context.Installers.Add(contextObject.AddComponent<DIGameInstaller>());
         context.Installers.Add(contextObject.AddComponent<DIFactoriesInstaller>());
 
-        foreach (GameObject persistent in new[] { kernelObject, restartObject, restart.inactivityTasks.gameObject, loadingObject, engineObject, contextObject })
+        foreach (GameObject persistent in new[] { kernelObject, restartObject, restart.inactivityTasks.gameObject, loadingObject, engineObject, pushObject, contextObject })
         {
             Object.DontDestroyOnLoad(persistent);
         }

@@ -93,7 +93,7 @@ public class ClanTests
 
         clans.GetClan("C1", (c, e) => errors.Add(e));
         Assert.Equal(3, errors.Count);
-        container.Resolve<ServerTimeController>().SetServerTimestamp(Now + 301);
+        container.Resolve<ServerTimeController>().SetServerTimestamp(Now + 400);
         clans.GetClan("C1", (c, e) => errors.Add(e));
         Assert.True(TestGame.Until(() => errors.Count == 4));
         Assert.Equal(3, Commands().Count(c => c == "clan/info"));

@@ -41,6 +41,9 @@ namespace UnityEngine
 
         public static bool isEditor { get; set; }
 
+        /// <summary>The platform the host plays; Android unless it says otherwise.</summary>
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
+
         internal static void Raise(string text, LogType type) => logMessageReceived?.Invoke(text, "", type);
     }
 

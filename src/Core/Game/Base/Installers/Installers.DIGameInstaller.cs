@@ -1,4 +1,5 @@
 using Zaltanix.Core.Analytics;
+using Zaltanix.Core.Game.Authentication;
 using Zaltanix.Core.Game.Base.Model.Sales;
 using Zaltanix.Core.Game.Base.Warehouses;
 using Zaltanix.Core.Game.Funnel;
@@ -25,6 +26,7 @@ using zaltanix.coreserver.engine;
 using zaltanix.json;
 using zaltanix.inapp;
 using zaltanix.kernel;
+using zaltanix.localpushnotification;
 using zaltanix.resources;
 using zaltanix.security;
 using zaltanix.ui;
@@ -115,6 +117,20 @@ namespace Zaltanix.Core.Game.Base.Installers
 
             Container.Bind<VideoAdSystem>().FromComponentInHierarchy();
             Container.BindInstance(Resources.Load<IronSourceSettings>("IronSourceSettings"));
+
+            Container.Bind<LocalPushNotificationApi>().FromComponentInHierarchy();
+            switch (Application.platform)
+            {
+                case RuntimePlatform.Android:
+                    Container.Bind<IAuthenticationSystem>().To<AndroidAuthenticationSystem>().AsSingle();
+                    break;
+                case RuntimePlatform.IPhonePlayer:
+                    Container.Bind<IAuthenticationSystem>().To<IOsAuthenticationSystem>().AsSingle();
+                    break;
+                default:
+                    Container.Bind<IAuthenticationSystem>().To<EditorAuthenticationSystem>().AsSingle();
+                    break;
+            }
 
             Container.BindInstance(Resources.Load<KernelSettings>("KernelSettings"));
             Container.BindInstance(Resources.Load<UISettings>("UISettings"));
