@@ -7,6 +7,7 @@ using DoozyUI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Zaltanix.Core.Game;
+using Zaltanix.Core.Game.Base.Events;
 using Zaltanix.Core.Game.Base.Installers;
 using zaltanix.corebase;
 using zaltanix.coreserver.engine;
@@ -60,7 +61,8 @@ public static class GameScenes
 
         var controller = new GameObject("MainSceneController").AddComponent<SceneController>();
         controller.enterTasks = Tasks(controller.gameObject, Task<TaskEnableInactivityCheck>(controller.gameObject),
-            Task<TaskInitVideoAds>(controller.gameObject), Task<TaskPreloadVideoAd>(controller.gameObject));
+            Task<TaskEnableBuildingsEvents>(controller.gameObject), Task<TaskInitVideoAds>(controller.gameObject),
+            Task<TaskPreloadVideoAd>(controller.gameObject));
 
         var menu = new GameObject("MainMenu");
         menu.AddComponent<UIElement>();
@@ -106,6 +108,7 @@ public static class GameScenes
         context.ScriptableObjectInstallers.Add(Resources.Load<DebugSettings>("DebugSettings"));
         context.Installers.Add(contextObject.AddComponent<DIGameInstaller>());
         context.Installers.Add(contextObject.AddComponent<DIFactoriesInstaller>());
+        context.Installers.Add(contextObject.AddComponent<DIWarehousesInstaller>());
 
         foreach (GameObject persistent in new[] { kernelObject, restartObject, restart.inactivityTasks.gameObject, loadingObject, engineObject, pushObject, contextObject })
         {

@@ -48,13 +48,6 @@ namespace zaltanix.components.model
     }
 }
 
-namespace zaltanix.coreserver.calls.buildingservice
-{
-    internal static class NamespaceMarker
-    {
-    }
-}
-
 namespace zaltanix.corebase.utils
 {
     internal static class NamespaceMarker

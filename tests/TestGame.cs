@@ -37,6 +37,7 @@ public static class TestGame
         context.ScriptableObjectInstallers.Add(Resources.Load<DebugSettings>("DebugSettings"));
         context.Installers.Add(contextObject.AddComponent<DIGameInstaller>());
         context.Installers.Add(contextObject.AddComponent<DIFactoriesInstaller>());
+        context.Installers.Add(contextObject.AddComponent<DIWarehousesInstaller>());
         beforeRun?.Invoke();
         context.Run();
         return context.Container;

@@ -20,6 +20,7 @@ namespace zaltanix.corebase
             public ItemStaticModel[] items = new ItemStaticModel[0];
             public ChestStaticModel[] chests = new ChestStaticModel[0];
             public InAppStaticModel[] inapps = new InAppStaticModel[0];
+            public zaltanix.buildings.BuildingStaticModel[] buildings = new zaltanix.buildings.BuildingStaticModel[0];
         }
 
         private readonly GameData _data;
@@ -58,6 +59,11 @@ namespace zaltanix.corebase
         public InAppStaticModel GetInApp(string id)
         {
             return System.Array.Find(_data.inapps, inApp => inApp.id == id);
+        }
+
+        public zaltanix.buildings.BuildingStaticModel GetBuilding(string templateId)
+        {
+            return System.Array.Find(_data.buildings, building => building.id == templateId);
         }
     }
 }

@@ -28,6 +28,11 @@ namespace zaltanix.corebase
         /// The in-app of that id; null for an unknown id.
         /// </summary>
         zaltanix.inapp.InAppStaticModel GetInApp(string id);
+
+        /// <summary>
+        /// The building template; null for an unknown id.
+        /// </summary>
+        zaltanix.buildings.BuildingStaticModel GetBuilding(string templateId);
     }
 
     /// <summary>

@@ -1,3 +1,4 @@
+using zaltanix.buildings;
 using zaltanix.chests;
 using zaltanix.core.model.character;
 using zaltanix.corebase.user;
@@ -8,8 +9,8 @@ using Zenject;
 namespace zaltanix.corebase
 {
     /// <summary>
-    /// Keeps the warehouses in step with the local player's data: each item, inventory and chest
-    /// and the player's character is registered, or moved onto the data that arrived for it. The
+    /// Keeps the warehouses in step with the local player's data: each item, inventory, chest and
+    /// building and the player's character is registered, or moved onto the data that arrived for it. The
     /// clan system registers the new clans; those already registered are moved onto their new data.
     /// </summary>
     public class PlayerModels
@@ -20,6 +21,7 @@ namespace zaltanix.corebase
         [Inject] private IWarehouse<Inventory> _inventories = null;
         [Inject] private IWarehouse<Character> _characters = null;
         [Inject] private IWarehouse<ChestModel> _chests = null;
+        [Inject] private IWarehouse<Building> _buildings = null;
         [Inject] private IWarehouse<IClan> _clans = null;
 
         public void Refresh(UserModel player)
@@ -58,6 +60,15 @@ namespace zaltanix.corebase
             foreach (ChestDynamicModel chest in player.chests.Values)
             {
                 _chests.Register(chest.id, new ChestModel(chest, _gameData.GetChest(chest.templateId)));
+            }
+
+            foreach (BuildingDynamicModel building in player.buildings.Values)
+            {
+                Building registered = _buildings.Find(building.id);
+                if (registered == null || registered.Data != building)
+                {
+                    _buildings.Register(building.id, new Building(building, _gameData.GetBuilding(building.templateId)));
+                }
             }
 
             foreach (var pair in player.clans)

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using UniRx;
+using zaltanix.buildings;
 using zaltanix.chests;
 using zaltanix.core.model.character;
 using zaltanix.json;
@@ -38,6 +39,7 @@ namespace zaltanix.corebase.user
         public Dictionary<string, ChestDynamicModel> freeChests = new Dictionary<string, ChestDynamicModel>();
         public Dictionary<string, ClanDynamicModel> clans = new Dictionary<string, ClanDynamicModel>();
         public Dictionary<string, SaleDynamicModel> sales = new Dictionary<string, SaleDynamicModel>();
+        public Dictionary<string, BuildingDynamicModel> buildings = new Dictionary<string, BuildingDynamicModel>();
 
         [JsonIgnore]
         public string Id

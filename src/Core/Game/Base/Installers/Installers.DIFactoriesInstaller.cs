@@ -1,4 +1,5 @@
 using Zaltanix.Core.Game.Base.Model.IncrementalSales;
+using Zaltanix.Core.Game.Base.Model.Quests;
 using Zenject;
 
 namespace Zaltanix.Core.Game.Base.Installers
@@ -12,6 +13,7 @@ namespace Zaltanix.Core.Game.Base.Installers
         {
             Container.Bind<IncrementalSaleFactory>().AsSingle();
             Container.Bind<IIncrementalSale>().To<IncrementalSale>().AsTransient();
+            Container.Bind<QuestGroup.Factory>().AsSingle();
         }
     }
 }

@@ -10,6 +10,7 @@ using Zaltanix.Frameworks.Clans.Model;
 using Zaltanix.Frameworks.Clans.Systems;
 using Zaltanix.Kernel;
 using Zaltanix.Messaging;
+using Zaltanix.Core.Game.Base.Events;
 using zaltanix.buildings;
 using zaltanix.chests;
 using zaltanix.core.model.character;
@@ -38,7 +39,8 @@ namespace Zaltanix.Core.Game.Base.Installers
 {
     /// <summary>
     /// Binds the program's systems, models, settings and calls, beside the warehouse, factory and
-    /// debug settings installers. Settings assets are loaded from Resources.
+    /// debug settings installers (the warehouses of the models those do not cover are bound here).
+    /// Settings assets are loaded from Resources.
     /// </summary>
     public class DIGameInstaller : MonoInstaller
     {
@@ -70,9 +72,6 @@ namespace Zaltanix.Core.Game.Base.Installers
             Container.Bind<ICallGeoIp>().To<CallGeoIp>().AsSingle();
 
             Container.Bind<PlayerModels>().AsSingle();
-            Container.Bind<IWarehouse<Item>>().To<Warehouse<Item>>().AsSingle();
-            Container.Bind<IWarehouse<Inventory>>().To<Warehouse<Inventory>>().AsSingle();
-            Container.Bind<IWarehouse<Character>>().To<Warehouse<Character>>().AsSingle();
             Container.Bind<Item>().AsTransient();
             Container.Bind<ItemDynamicModel>().AsTransient();
             Container.Bind<ItemSystem>().AsSingle();
@@ -85,6 +84,8 @@ namespace Zaltanix.Core.Game.Base.Installers
             Container.Bind<IWarehouse<ChestModel>>().To<Warehouse<ChestModel>>().AsSingle();
             Container.Bind<ResourcesWarehouse>().AsSingle();
             Container.Bind<BuildingsController>().AsSingle();
+            Container.Bind<BuildingSystem>().AsSingle();
+            Container.BindInterfacesAndSelfTo<BuildingsEventsDispatcher>().AsSingle();
             Container.Bind<ChestSystem>().AsSingle();
 
             Container.BindInterfacesAndSelfTo<ClanSystem>().AsSingle();

@@ -15,12 +15,12 @@ namespace Zaltanix.Core.Game.Base.Installers
         /// </summary>
         public override void InstallBindings()
         {
-            Container.Bind<IWarehouse<Character>>().AsSingle();
-            Container.Bind<IWarehouse<Building>>().AsSingle();
-            Container.Bind<IWarehouse<Inventory>>().AsSingle();
-            Container.Bind<IWarehouse<Item>>().AsSingle();
-            Container.Bind<IWarehouse<Player>>().AsSingle();
-            Container.Bind<IWarehouse<Model.Progress.Progress>>().AsSingle();
+            Container.Bind<IWarehouse<Character>>().To<Warehouse<Character>>().AsSingle();
+            Container.Bind<IWarehouse<Building>>().To<Warehouse<Building>>().AsSingle();
+            Container.Bind<IWarehouse<Inventory>>().To<Warehouse<Inventory>>().AsSingle();
+            Container.Bind<IWarehouse<Item>>().To<Warehouse<Item>>().AsSingle();
+            Container.Bind<IWarehouse<Player>>().To<Warehouse<Player>>().AsSingle();
+            Container.Bind<IWarehouse<Model.Progress.Progress>>().To<Warehouse<Model.Progress.Progress>>().AsSingle();
         }
     }
 }

@@ -1,0 +1,19 @@
+using zaltanix.taskmanager;
+using Zenject;
+
+namespace Zaltanix.Core.Game.Base.Events
+{
+    /// <summary>
+    /// Starts the building events when a scene where buildings matter is entered.
+    /// </summary>
+    public class TaskEnableBuildingsEvents : Task
+    {
+        [Inject] private BuildingsEventsDispatcher _dispatcher = null;
+
+        protected override void DoStart()
+        {
+            _dispatcher.Enable();
+            Complete();
+        }
+    }
+}
