@@ -103,17 +103,24 @@ public static class GameScenes
             new LocalPushNotificationApi.WakeUpNotification { daysFromRegister = 1, hour = 19, titleKey = "WAKEUP_TITLE", tickerKey = "WAKEUP_TICKER", trackingType = "wakeup_1" },
         };
 
+        GameObject contextObject = NewContext().gameObject;
+
+        foreach (GameObject persistent in new[] { kernelObject, restartObject, restart.inactivityTasks.gameObject, loadingObject, engineObject, pushObject, contextObject })
+        {
+            Object.DontDestroyOnLoad(persistent);
+        }
+    }
+
+    /// <summary>The DI context holding the project's installers.</summary>
+    public static SceneContext NewContext()
+    {
         var contextObject = new GameObject("SceneContext");
         var context = contextObject.AddComponent<SceneContext>();
         context.ScriptableObjectInstallers.Add(Resources.Load<DebugSettings>("DebugSettings"));
         context.Installers.Add(contextObject.AddComponent<DIGameInstaller>());
         context.Installers.Add(contextObject.AddComponent<DIFactoriesInstaller>());
         context.Installers.Add(contextObject.AddComponent<DIWarehousesInstaller>());
-
-        foreach (GameObject persistent in new[] { kernelObject, restartObject, restart.inactivityTasks.gameObject, loadingObject, engineObject, pushObject, contextObject })
-        {
-            Object.DontDestroyOnLoad(persistent);
-        }
+        return context;
     }
 
     private static TaskManager Tasks(GameObject holder, params Task[] tasks)

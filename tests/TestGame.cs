@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Zaltanix.Core.Game;
-using Zaltanix.Core.Game.Base.Installers;
 using zaltanix.coreserver.engine;
 using Zenject;
 
@@ -32,12 +30,7 @@ public static class TestGame
         UnityEngine.Purchasing.StoreStandIn.Reset();
         new GameObject("WebCallJsonEngine").AddComponent<WebCallJsonEngine>();
         new GameObject("RestartManager").AddComponent<zaltanix.kernel.RestartManager>();
-        var contextObject = new GameObject("SceneContext");
-        var context = contextObject.AddComponent<SceneContext>();
-        context.ScriptableObjectInstallers.Add(Resources.Load<DebugSettings>("DebugSettings"));
-        context.Installers.Add(contextObject.AddComponent<DIGameInstaller>());
-        context.Installers.Add(contextObject.AddComponent<DIFactoriesInstaller>());
-        context.Installers.Add(contextObject.AddComponent<DIWarehousesInstaller>());
+        SceneContext context = GameScenes.NewContext();
         beforeRun?.Invoke();
         context.Run();
         return context.Container;

@@ -29,7 +29,7 @@ namespace UnityEngine
                 {
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (f.IsInitOnly || f.IsNotSerialized) continue;
+                        if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute))) continue;
                         if (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null) members.Add(f);
                     }
                 }
