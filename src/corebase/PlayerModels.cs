@@ -59,16 +59,12 @@ namespace zaltanix.corebase
 
             foreach (ChestDynamicModel chest in player.chests.Values)
             {
-                _chests.Register(chest.id, new ChestModel(chest, _gameData.GetChest(chest.templateId)));
+                RegisterOver(_chests, chest.id, chest, model => model.data, () => new ChestModel(chest, _gameData.GetChest(chest.templateId)));
             }
 
             foreach (BuildingDynamicModel building in player.buildings.Values)
             {
-                Building registered = _buildings.Find(building.id);
-                if (registered == null || registered.Data != building)
-                {
-                    _buildings.Register(building.id, new Building(building, _gameData.GetBuilding(building.templateId)));
-                }
+                RegisterOver(_buildings, building.id, building, model => model.Data, () => new Building(building, _gameData.GetBuilding(building.templateId)));
             }
 
             foreach (var pair in player.clans)
@@ -85,11 +81,19 @@ namespace zaltanix.corebase
             if (!string.IsNullOrEmpty(player.id_user))
             {
                 player.character.id = "MAIN_PLAYER-" + player.id_user;
-                Character character = _characters.Find(player.character.id);
-                if (character == null || character.Data != player.character)
-                {
-                    _characters.Register(player.character.id, new Character(player.character));
-                }
+                RegisterOver(_characters, player.character.id, player.character, model => model.Data, () => new Character(player.character));
+            }
+        }
+
+        /// <summary>
+        /// Registers a new model under the id unless the one registered is already over that data.
+        /// </summary>
+        private static void RegisterOver<T>(IWarehouse<T> warehouse, string id, object data, System.Func<T, object> dataOf, System.Func<T> create) where T : class
+        {
+            T registered = warehouse.Find(id);
+            if (registered == null || dataOf(registered) != data)
+            {
+                warehouse.Register(id, create());
             }
         }
     }

@@ -13,7 +13,6 @@ namespace Feeds
 {
     public sealed class LoopbackRequest
     {
-        public string Method { get; internal set; }
         public string Host { get; internal set; }
         public string Path { get; internal set; }
         public string Body { get; internal set; }
@@ -137,7 +136,7 @@ namespace Feeds
                 if (n <= 0) throw new IOException("Connection closed");
                 read += n;
             }
-            return new LoopbackRequest { Method = requestLine[0], Host = host, Path = target.Split('?')[0], Body = Encoding.UTF8.GetString(body) };
+            return new LoopbackRequest { Host = host, Path = target.Split('?')[0], Body = Encoding.UTF8.GetString(body) };
         }
     }
 }

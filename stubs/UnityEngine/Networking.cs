@@ -45,8 +45,6 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; } = new DownloadHandler();
         public long responseCode { get; private set; }
         public bool isNetworkError { get; private set; }
-        public bool isHttpError => responseCode >= 400;
-        public string error { get; private set; }
 
         public static UnityWebRequest Get(string url) => new UnityWebRequest(url, HttpMethod.Get, null);
 
@@ -69,7 +67,6 @@ namespace UnityEngine.Networking
             catch (Exception e) when (e is HttpRequestException || e is TaskCanceledException || e is UriFormatException)
             {
                 isNetworkError = true;
-                error = e.Message;
             }
         }
     }

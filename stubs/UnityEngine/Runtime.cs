@@ -76,7 +76,7 @@ namespace UnityEngine
 
     public enum KeyCode { None = 0, R = 114, LeftShift = 304, LeftAlt = 308 }
 
-    /// <summary>Input state that the host or a test sets; the "down" and "up" marks last one frame.</summary>
+    /// <summary>Pointer state that the host or a test sets (no key is ever pressed); the "down" and "up" marks last one frame.</summary>
     public static class Input
     {
         private static readonly HashSet<string> _held = new HashSet<string>();
@@ -89,7 +89,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => _down.Contains("mouse" + button);
         public static bool GetMouseButtonUp(int button) => _up.Contains("mouse" + button);
 
-        public static void SetKey(KeyCode key, bool pressed) => Set(key.ToString(), pressed);
         public static void SetMouseButton(int button, bool pressed) => Set("mouse" + button, pressed);
 
         private static void Set(string name, bool pressed)

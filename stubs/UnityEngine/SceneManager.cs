@@ -19,7 +19,6 @@ namespace UnityEngine.SceneManagement
 
         public string name { get; internal set; }
         public bool isLoaded => handle != 0 && SceneManager.IsLoaded(handle);
-        public bool IsValid() => handle != 0;
     }
 
     public static class SceneManager

@@ -147,14 +147,7 @@ namespace Zenject
             }
         }
 
-        public void Inject(object injectable) => Inject(injectable, new object[0]);
-
-        public void Inject(object injectable, object[] extraArgs)
-        {
-            var args = new List<object>(extraArgs);
-            InjectMembers(injectable, args);
-            InjectMethods(injectable, args);
-        }
+        public void Inject(object injectable) => InjectAll(new[] { injectable });
 
         public void InjectGameObject(GameObject gameObject) => InjectAll(gameObject.GetComponents<MonoBehaviour>());
 
@@ -208,14 +201,8 @@ namespace Zenject
 
         private object Argument(ParameterInfo parameter, List<object> args)
         {
-            object extra = args.FirstOrDefault(a => a != null && parameter.ParameterType.IsInstanceOfType(a));
-            if (extra != null)
-            {
-                args.Remove(extra);
-                return extra;
-            }
             var inject = parameter.GetCustomAttribute<InjectAttribute>();
-            return Resolve(parameter.ParameterType, inject?.Id, inject != null && inject.Optional || parameter.IsOptional);
+            return Value(parameter.ParameterType, inject?.Id, inject != null && inject.Optional || parameter.IsOptional, args);
         }
 
         private static IEnumerable<Type> Hierarchy(Type type)
@@ -234,12 +221,12 @@ namespace Zenject
                 foreach (FieldInfo f in t.GetFields(Declared))
                 {
                     var inject = f.GetCustomAttribute<InjectAttribute>();
-                    if (inject != null) f.SetValue(target, Value(f.FieldType, inject, args) ?? f.GetValue(target));
+                    if (inject != null) f.SetValue(target, Value(f.FieldType, inject.Id, inject.Optional, args) ?? f.GetValue(target));
                 }
                 foreach (PropertyInfo p in t.GetProperties(Declared))
                 {
                     var inject = p.GetCustomAttribute<InjectAttribute>();
-                    if (inject != null) p.GetSetMethod(true).Invoke(target, new[] { Value(p.PropertyType, inject, args) ?? p.GetValue(target) });
+                    if (inject != null) p.GetSetMethod(true).Invoke(target, new[] { Value(p.PropertyType, inject.Id, inject.Optional, args) ?? p.GetValue(target) });
                 }
             }
         }
@@ -263,7 +250,8 @@ namespace Zenject
             }
         }
 
-        private object Value(Type type, InjectAttribute inject, List<object> args)
+        /// <summary>An extra argument of the type, used once, or else what the container resolves.</summary>
+        private object Value(Type type, string id, bool optional, List<object> args)
         {
             object extra = args.FirstOrDefault(a => a != null && type.IsInstanceOfType(a));
             if (extra != null)
@@ -271,7 +259,7 @@ namespace Zenject
                 args.Remove(extra);
                 return extra;
             }
-            return Resolve(type, inject.Id, inject.Optional);
+            return Resolve(type, id, optional);
         }
     }
 }
