@@ -49,8 +49,6 @@ namespace haxe.lang
         }
 
         public virtual void __hx_getFields(global::Array baseArr) { }
-
-        public override string ToString() => Runtime.toString(this);
     }
 
     /// <summary>An anonymous object: fields kept in the order they were first set.</summary>
@@ -101,6 +99,8 @@ namespace haxe.lang
         {
             foreach (int hash in _hashes) baseArr.push(FieldLookup.name(hash));
         }
+
+        public override string ToString() => Runtime.toString(this);
     }
 
     /// <summary>Field names by hash: h = h * 223 + byte over the UTF-8 bytes, low 31 bits kept.</summary>
