@@ -1,7 +1,8 @@
 // The host's part: the objects the boot and main scenes would hold, registered with the engine
 // stand-in. The persistent ones (the kernel and its boot tasks, the restart manager and its task
-// lists, the loading screen, the web call engine, the local notifications, the DI context) are made
-// once and kept across scene loads; the main scene holds the video ad system with its provider.
+// lists, the loading screen, the web call engine and the downloader, the local notifications, the
+// DI context) are made once and kept across scene loads; the main scene holds the video ad system
+// with its provider.
 using System;
 using DoozyUI;
 using UnityEngine;
@@ -10,6 +11,7 @@ using Zaltanix.Core.Game;
 using Zaltanix.Core.Game.Base.Events;
 using Zaltanix.Core.Game.Base.Installers;
 using zaltanix.corebase;
+using zaltanix.coreserver.downloader;
 using zaltanix.coreserver.engine;
 using zaltanix.kernel;
 using zaltanix.localpushnotification;
@@ -91,6 +93,7 @@ public static class GameScenes
 
         var engineObject = new GameObject("WebCallJsonEngine");
         engineObject.AddComponent<WebCallJsonEngine>();
+        engineObject.AddComponent<GenericDownloader>();
 
         var pushObject = new GameObject("LocalPushNotificationApi");
         var push = pushObject.AddComponent<LocalPushNotificationApi>();

@@ -13,8 +13,10 @@ using Zaltanix.Messaging;
 using zaltanix.corebase;
 using zaltanix.corebase.user;
 using zaltanix.coreserver.controllers;
+using zaltanix.coreserver.downloader;
 using zaltanix.kernel;
 using zaltanix.taskmanager;
+using zaltanix.video;
 using Zenject;
 using Object = UnityEngine.Object;
 
@@ -132,7 +134,7 @@ public class KernelTests
     }
 
     [Fact]
-    public void ASyncErrorRestartsTheGameAndTheRestartClearsGlobalSubscriptions()
+    public void EverySyncErrorRestartsTheGame()
     {
         DiContainer container = BootToMain();
         var restart = container.Resolve<RestartManager>();
@@ -144,7 +146,26 @@ public class KernelTests
         Assert.Equal("user/login", TestGame.Server.Received.Last().Command);
 
         bus.Notify(new SyncErrorEvent(3));
-        Assert.False(restart.restartTasks.isRunning);
+        Assert.True(restart.restartTasks.isRunning);
+        Assert.True(TestGame.Until(() => restart.restartTasks.bootCompleted && GameScenes.MainEntered));
+        Assert.Equal(2, TestGame.Server.Received.Count(c => c.Command == "user/login"));
+    }
+
+    [Fact]
+    public void TheDownloaderOutlivesARestart()
+    {
+        DiContainer container = BootToMain();
+        var restart = container.Resolve<RestartManager>();
+        Assert.NotNull(container.Resolve<IGenericDownloader>());
+        restart.Restart();
+        Assert.True(TestGame.Until(() => restart.restartTasks.bootCompleted && GameScenes.MainEntered));
+
+        string feeds = Loopback.ServeFeeds();
+        File.WriteAllText(Path.Combine(feeds, "hello.txt"), "hello");
+        string text = null;
+        container.Resolve<IGenericDownloader>().DownloadText("http://files.example/hello.txt", 1, 0, t => text = t, null);
+        Assert.True(TestGame.Until(() => text != null));
+        Assert.Equal("hello", text);
     }
 
     [Theory]
@@ -161,6 +182,22 @@ public class KernelTests
         EngineLoop.SendApplicationPause(false);
         Assert.True(restart.HasFocus);
         Assert.Equal(restarts, restart.restartTasks.isRunning);
+    }
+
+    [Fact]
+    public void AResumeIsTimedFromItsOwnPauseOnly()
+    {
+        DiContainer container = BootToMain();
+        var restart = container.Resolve<RestartManager>();
+        var time = container.Resolve<ServerTimeController>();
+        EngineLoop.SendApplicationPause(true);
+        EngineLoop.SendApplicationPause(false);
+        time.SetServerTimestamp(time.GetServerTimestamp() + 300);
+        container.Resolve<VideoAdSystem>().ShowVideo("shop");
+        EngineLoop.SendApplicationPause(true);
+        EngineLoop.Frame(0.1f);
+        EngineLoop.SendApplicationPause(false);
+        Assert.False(restart.restartTasks.isRunning);
     }
 
     [Fact]

@@ -28,7 +28,7 @@ public static class TestGame
         Loopback.Server.Serve("localhost", Server.Handle);
 
         UnityEngine.Purchasing.StoreStandIn.Reset();
-        new GameObject("WebCallJsonEngine").AddComponent<WebCallJsonEngine>();
+        new GameObject("WebCallJsonEngine").AddComponent<WebCallJsonEngine>().gameObject.AddComponent<zaltanix.coreserver.downloader.GenericDownloader>();
         new GameObject("RestartManager").AddComponent<zaltanix.kernel.RestartManager>();
         SceneContext context = GameScenes.NewContext();
         beforeRun?.Invoke();

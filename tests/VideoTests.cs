@@ -115,6 +115,23 @@ public class VideoTests
         game.ads.ShowVideo("shop", shown.Add);
         Assert.True(TestGame.Until(() => shown.Count == 2));
         Assert.False(shown[1]);
+        Assert.Equal("finished False", game.events[3]);
+        Assert.False(restart.isInactivityCheckDisabled);
+    }
+
+    [Fact]
+    public void AfterARestartAVideoIsCountedAndCalledBackOnce()
+    {
+        Game game = Start();
+        var restart = game.container.Resolve<RestartManager>();
+        restart.Restart();
+        Assert.True(TestGame.Until(() => restart.restartTasks.bootCompleted && GameScenes.MainEntered));
+        var shown = new List<bool>();
+        game.container.Resolve<VideoAdSystem>().ShowVideo("shop", shown.Add);
+        for (int i = 0; i < 3; i++) EngineLoop.Frame(0.1f);
+        Assert.Equal(new[] { true }, shown);
+        Assert.Equal(new[] { "started 0", "finished True" }, game.events);
+        Assert.Equal(1, game.container.Resolve<VideoAdSystem>().VideosWatchedToday);
     }
 
     [Fact]

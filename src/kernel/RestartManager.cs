@@ -314,6 +314,7 @@ namespace zaltanix.kernel
             // Example: paused at 12:00:00 and resumed at 12:05:30 gives 330 s; with
             // maxMinimizedDuration 300 this restarts.
             double elapsedSeconds = serverCurrentTime.Subtract(_pauseStartedTime).TotalSeconds;
+            _pauseStartedTime = default(DateTime);
 
             Debug.Log(
                 $"#Kernel# Detected game has gained focus. {elapsedSeconds} seconds has passed since last focus. Timeout at {_kernelSettings.maxMinimizedDuration}");

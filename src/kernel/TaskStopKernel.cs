@@ -8,11 +8,14 @@ namespace zaltanix.kernel
     {
         [Inject] private Kernel _kernel;
         [Inject] private IMessageBusGlobalSubscriber _globalMessageBus;
+        [Inject] private RestartManager _restartManager;
 
         protected override void DoStart()
         {
-            // Drops every global bus subscription before the kernel's tasks are stopped.
+            // Drops every global bus subscription before the kernel's tasks are stopped; the restart
+            // manager subscribes again so that a later sync error restarts too.
             _globalMessageBus.ClearAll();
+            _restartManager.SubscribeToEvents();
             _kernel.StopTasks();
 
             Complete();

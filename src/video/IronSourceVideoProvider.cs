@@ -81,8 +81,8 @@ namespace zaltanix.video
 
             AdProvider = EProvider.IronSource;
 
-            // Handlers are added on each Initialize call; Dispose must run in between or each
-            // event is handled twice.
+            // Handlers are added on each Initialize call; Dispose (run when the object is destroyed)
+            // must run in between or each event is handled twice.
             IronSourceEvents.onRewardedVideoAdStartedEvent      += OnRewardedVideoAdStarted;
             IronSourceEvents.onRewardedVideoAdEndedEvent        += OnRewardedVideoEnded;
             IronSourceEvents.onRewardedVideoAdShowFailedEvent   += OnRewardedVideoAdFailed;

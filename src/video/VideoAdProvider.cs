@@ -55,6 +55,12 @@ namespace zaltanix.video
 
         public abstract void Initialize();
         public abstract void Dispose();
+
+        private void OnDestroy()
+        {
+            Dispose();
+        }
+
         public abstract void PreloadVideo();
 
         /// <summary>

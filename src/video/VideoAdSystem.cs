@@ -287,8 +287,7 @@ namespace zaltanix.video
             _onVideoShownAction = onVideoShown;
             _showingVideo = true;
 
-            // Inactivity restarts stay off until a video finishes; the cancel and fail paths do
-            // not turn them back on.
+            // Inactivity restarts stay off until a video finishes, is cancelled or fails.
             DisableRestartByInactivity();
 
             DoShowVideo(onVideoShown);
@@ -302,6 +301,12 @@ namespace zaltanix.video
         void DisableRestartByInactivity()
         {
             restartManager.isInactivityCheckDisabled = true;
+        }
+
+        void EndPlayback(bool videoWasRewarded)
+        {
+            EnableRestartByInactivity();
+            _messageBus.Notify(new VideoPlaybackFinishedEvent(videoWasRewarded, VideosWatchedToday, TotalVideosWatched));
         }
 
         void DoShowVideo(Action<bool> onVideoShown = null)
@@ -428,9 +433,7 @@ namespace zaltanix.video
             // immediately with no callback.
             PreloadVideo();
 
-            EnableRestartByInactivity();
-            
-            _messageBus.Notify(new VideoPlaybackFinishedEvent(videoWasRewarded, VideosWatchedToday, TotalVideosWatched));
+            EndPlayback(videoWasRewarded);
             // Called with the provider's reward flag, so a closed but unrewarded video reports
             // false.
             _onVideoShownAction?.Invoke(videoWasRewarded);
@@ -445,6 +448,7 @@ namespace zaltanix.video
 
             Debug.Log("#Video# Preloading the next video after canceling one.");
             PreloadVideo();
+            EndPlayback(false);
 
             if (_onVideoShownAction != null)
             {
@@ -459,6 +463,7 @@ namespace zaltanix.video
             
             Debug.Log("#Video# Preloading the next video after failing to show the previous one.");
             PreloadVideo();
+            EndPlayback(false);
 
             if (_onVideoShownAction != null)
             {

@@ -59,7 +59,7 @@ namespace Zaltanix.Core.Game.Base.Installers
             Container.Bind<ISecuritySigner>().To<CallSecuritySigner>().AsSingle();
             Container.Bind<IJsonSystem>().To<JsonSystem>().AsSingle();
             Container.Bind<CallFactory>().AsSingle();
-            Container.Bind<IGenericDownloader>().To<GenericDownloader>().AsSingle();
+            Container.Bind<IGenericDownloader>().To<GenericDownloader>().FromComponentInHierarchy();
 
             // One UserModel is the local player, with and without its id.
             Container.Bind<UserModel>().AsSingle();
