@@ -58,6 +58,7 @@ public class BaseModelTests
         Assert.False(container.Resolve<IWarehouse<Building>>().Find("barn").IsBuilding);
         Assert.True(TestGame.Until(() => TestGame.Server.Received.Count == 1));
         Assert.Equal("building/finish", TestGame.Server.Received[0].Command);
+        container.Resolve<ServerTimeController>().SetServerTimestamp(Now);
         Assert.Equal(-40, container.Resolve<BuildingSystem>().CalculateBuildRemainingTime("barn", 1));
 
         dispatcher.Disable();

@@ -112,7 +112,7 @@ public class ClanTests
         clans.Join("C2", (c, e) => errors.Add(e));
 
         TestGame.Server.Reply("clan/kick", "{\"result\":1,\"errorCode\":0,\"clans\":{" + Clan("C1", "U1", "U1") + "}}");
-        clans.KickPlayer("C1", "U2", e => errors.Add(e));
+        Assert.True(clans.KickPlayer("C1", "U2", e => errors.Add(e)));
         clans.UpdateDescription("new words", (c, e) => errors.Add(e));
         Assert.True(TestGame.Until(() => errors.Count == 3));
         Assert.False(clans.IsMember("U2", "C1"));
@@ -125,6 +125,7 @@ public class ClanTests
         clans.Leave("C1", e => errors.Add(e));
         clans.KickPlayer("C1", "U2", e => errors.Add(e));
         clans.UpdateVisuals(new Dictionary<string, string>(), (c, e) => errors.Add(e));
+        container.Resolve<ServerTimeController>().SetServerTimestamp(Now);
         Assert.Equal(24 * 3600, clans.CalculateRemainigTimeToJoin());
         clans.Join("C2", (c, e) => errors.Add(e));
         Assert.Equal(new[] { EClanOperationError.AlreadyInClan, EClanOperationError.None, EClanOperationError.None, EClanOperationError.None,
@@ -142,5 +143,29 @@ public class ClanTests
         Assert.Equal(new[] { EClanOperationError.NotEnoughPermissions, EClanOperationError.NotEnoughPermissions }, errors);
         Assert.Equal(47 * 3600, clans.CalculateRemainigTimeToJoin());
         Assert.Empty(TestGame.Server.Received);
+    }
+
+    [Fact]
+    public void TheJoinWaitIsTheLargerOneAndZeroOnceBothAreOver()
+    {
+        var (container, clans, player) = Start();
+        Assert.Equal(0, clans.CalculateRemainigTimeToJoin());
+        player.clanLeaveDate = Now - 24 * 3600 - 1;
+        Assert.Equal(0, clans.CalculateRemainigTimeToJoin());
+        Assert.True(clans.CanJoin());
+        player.clanLeaveDate = Now;
+        player.clanExpelDate = Now - 24 * 3600;
+        Assert.Equal(24 * 3600, clans.CalculateRemainigTimeToJoin());
+    }
+
+    [Fact]
+    public void AFailedLeaveIsReportedAsALeave()
+    {
+        var (container, clans, player) = Start(",\"clanId\":\"C1\",\"clans\":{" + Clan("C1", "U1", "U1") + "}");
+        TestGame.Server.Reply("clan/leave", "{\"result\":0,\"errorCode\":1709}");
+        EClanOperationError error = EClanOperationError.None;
+        Assert.True(clans.Leave("C1", e => error = e));
+        Assert.True(TestGame.Until(() => error != EClanOperationError.None));
+        Assert.Contains(TestGame.Log, l => l.Contains("CLAN_LEAVE_FAILED") && l.Contains("Failed to leave a clan with error " + error));
     }
 }

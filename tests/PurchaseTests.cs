@@ -67,7 +67,7 @@ public class PurchaseTests
     }
 
     [Fact]
-    public void TheOlderCallbackGetsTheResultAndAServerErrorIsAnError()
+    public void AServerRefusalEndsThePurchaseAsAnErrorForEitherCallback()
     {
         DiContainer container = StartStore();
         var inApps = container.Resolve<IInAppSystem>();
@@ -79,6 +79,15 @@ public class PurchaseTests
 #pragma warning restore CS0618
         Assert.True(TestGame.Until(() => results.Count > 0));
         Assert.Equal(new[] { PURCHASE_RESULT.ERROR }, results);
+
+        var ends = new List<string>();
+        StoreStandIn.ApproveNextPurchase("receipt-3");
+        inApps.Purchase(GemsInApp(container), "shop", (OnPurchaseEnds)(call => ends.Add(call.result + "/" + call.errorCode)));
+        Assert.True(TestGame.Until(() => ends.Count == 1));
+        Assert.Equal(PURCHASE_RESULT.ERROR, inApps.LastPurchaseResult);
+        inApps.Purchase(GemsInApp(container), "shop", (OnPurchaseEnds)(call => ends.Add(call.result + "/" + call.errorCode)));
+        Assert.True(TestGame.Until(() => ends.Count == 2));
+        Assert.Equal(new[] { "0/803", "2/0" }, ends);
     }
 
     [Fact]
@@ -156,10 +165,8 @@ public class PurchaseTests
     public void BuyingASaleGoesThroughItsThreeSteps(string outcome, SalesSystem.EError error)
     {
         var (container, sales) = StartSales();
-        bool refreshed = false, done = false;
+        bool done = false;
         CallPurchaseSale bought = null;
-        sales.Refresh(() => refreshed = true, null);
-        Assert.True(TestGame.Until(() => refreshed));
         StoreStandIn.CancelPurchases = outcome == "cancel";
         if (outcome != "cancel" && outcome != "decline") StoreStandIn.ApproveNextPurchase("receipt-3");
         TestGame.Server.Reply("sales/buy", outcome == "server" ? "{\"result\":0,\"errorCode\":1302}" : "{\"result\":1,\"errorCode\":0,\"tid\":\"T9\"}");

@@ -2,6 +2,7 @@ using zaltanix.buildings;
 using zaltanix.chests;
 using zaltanix.core.model.character;
 using zaltanix.corebase.user;
+using zaltanix.inapp;
 using Zaltanix.Core.Game.Base.Warehouses;
 using Zaltanix.Frameworks.Clans.Model;
 using Zenject;
@@ -11,7 +12,8 @@ namespace zaltanix.corebase
     /// <summary>
     /// Keeps the warehouses in step with the local player's data: each item, inventory, chest and
     /// building and the player's character is registered, or moved onto the data that arrived for it. The
-    /// clan system registers the new clans; those already registered are moved onto their new data.
+    /// clan system registers the new clans; those already registered are moved onto their new data. The
+    /// sales system rebuilds the sales warehouse.
     /// </summary>
     public class PlayerModels
     {
@@ -77,6 +79,7 @@ namespace zaltanix.corebase
             }
 
             _container.Resolve<IClanSystem>().RefreshWarehouses();
+            _container.Resolve<ISalesSystem>().RefreshWarehouses();
 
             if (!string.IsNullOrEmpty(player.id_user))
             {

@@ -257,8 +257,7 @@ namespace zaltanix.inapp
         {
             _restartManager.isInactivityCheckDisabled = false;
 
-            // Result codes other than -1, 1 and 2 leave LastPurchaseResult unchanged, which can
-            // leave it at IN_PROCESS and block later purchases.
+            // Any result other than -1 and 1, such as a server error reply, ends as an error.
             switch (call.result)
             {
                 case -1:
@@ -268,6 +267,7 @@ namespace zaltanix.inapp
                     LastPurchaseResult = PURCHASE_RESULT.SUCCESS;
                     break;
                 case 2:
+                default:
                     LastPurchaseResult = PURCHASE_RESULT.ERROR;
                     break;
             }

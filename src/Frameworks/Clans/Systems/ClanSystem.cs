@@ -412,7 +412,7 @@ namespace Zaltanix.Frameworks.Clans.Systems
                 }
             );
 
-            return false;
+            return true;
         }
 
         public bool UpdateDetails(string description, Dictionary<string, string> visuals, System.Action<IClan, EClanOperationError> onServerReply)
@@ -631,21 +631,20 @@ namespace Zaltanix.Frameworks.Clans.Systems
             int joinRemTime = leave - _serverTime.GetServerTimestamp();
             int expelRemTime = expel - _serverTime.GetServerTimestamp();
 
-            if (leave <= 0 && expelRemTime <= 0) {
+            if (joinRemTime <= 0 && expelRemTime <= 0) {
                 return 0;
             }
 
             // The larger of the two remaining times is returned, because joining is blocked until
             // both cooldowns are over. With 300 seconds left on leave and 900 on expel, the result
             // is 900.
-            if (joinRemTime > expelRemTime) {
+            if (joinRemTime >= expelRemTime) {
                 return joinRemTime;
             } else if (expelRemTime > joinRemTime) {
                 return expelRemTime;
             }
 
-            // Reached only when both remaining times are equal, including the case where both are
-            // equally negative.
+            // Not reached: one of the two branches above returns.
             return 0;
         }
 
@@ -926,7 +925,7 @@ namespace Zaltanix.Frameworks.Clans.Systems
 
         private void SendLeaveClanErrorAnalytic(string clanId, EClanOperationError error)
         {
-            ErrorEvent errorEvent = new ErrorEvent("CLAN_LEAVE_FAILED", ErrorEvent.ESeverity.Error, "Failed to join a clan with error " + error);
+            ErrorEvent errorEvent = new ErrorEvent("CLAN_LEAVE_FAILED", ErrorEvent.ESeverity.Error, "Failed to leave a clan with error " + error);
             _analyticsProvider.SendEvent(errorEvent);
         }
 
