@@ -59,8 +59,10 @@ public class ChestTests
     public void OpeningInstantlyPaysPremiumForTheTimeLeft()
     {
         Game game = Start(gems: 35);
+        game.player.freeChests["f-closed"] = new ChestDynamicModel { id = "f-closed", templateId = "wooden" };
         game.chests.OpenInstantly("closed", "0", game.Prizes, game.Error);
-        Assert.Equal(new[] { ErrorCodes.ChestsNotEnoughResources }, game.errors);
+        game.chests.OpenInstantly("f-closed", null, game.Prizes, game.Error);
+        Assert.Equal(new[] { ErrorCodes.ChestsNotEnoughResources, ErrorCodes.ChestsNotEnoughResources }, game.errors);
 
         game.player.resources["gems"].Value = 36;
         game.chests.OpenInstantly("closed", "0", game.Prizes, game.Error);

@@ -93,11 +93,11 @@ public class ItemTests
         Game game = Start();
         Inventory bag = game.Inventory("bag"), chest = game.Inventory("chest");
         Assert.Equal(ErrorCodes.ItemsInvalidOperation, game.items.doCraftItem(null, "iron", bag));
-        Assert.Equal(ErrorCodes.ItemsSourceItemNotFound, game.items.doCraftItem("s1", "sword", chest));
+        Assert.Equal(ErrorCodes.ItemsSourceItemNotFound, game.items.CraftItem(game.Item("s1"), chest));
         game.Item("i1").Quantity = 1;
         Assert.Equal(ErrorCodes.ItemsCraftingInsufficientItems, game.items.doCraftItem("s1", "sword", bag));
         game.user.AddResourceAmount("gold", -60);
-        Assert.Equal(ErrorCodes.ItemsCraftingNotEnoughResources, game.items.doCraftItem("s1", "sword", bag));
+        Assert.Equal(ErrorCodes.ItemsCraftingNotEnoughResources, game.items.CraftItem("sword", bag));
         Assert.Equal(40, game.user.GetResourceAmount("gold"));
         Assert.Equal(new[] { "0:i1", "1:w1" }, Slots(bag));
         Assert.Equal(2, game.Item("w1").Quantity);
@@ -181,15 +181,17 @@ public class ItemTests
         Assert.Equal(4, game.Item("s1").Level);
         Assert.Equal(3, game.Item("i1").Quantity);
         Assert.Equal(1, game.Item("w1").Quantity);
-        Assert.True(TestGame.Until(() => results.Count == 1));
-        Assert.True(results[0]);
+        Assert.Equal(ErrorCodes.ItemsNone, game.items.ImproveItem("s1", bag, results.Add));
+        Assert.Equal(new[] { "0:i1" }, Slots(bag));
+        Assert.Equal(0, game.Item("w1").Quantity);
+        Assert.True(TestGame.Until(() => results.Count == 2));
+        Assert.Equal(new[] { true, true }, results);
 
         Assert.Equal(ErrorCodes.ItemsInvalidInstanceId, game.items.ImproveItem("nothing", bag));
         Assert.Equal(ErrorCodes.ItemsInvalidOperation, game.items.ImproveItem("i1", bag));
         Assert.Equal(ErrorCodes.ItemsSourceItemNotFound, game.items.ImproveItem("s1", game.Inventory("chest")));
-        game.Item("i1").Quantity = 1;
         Assert.Equal(ErrorCodes.ItemsCraftingInsufficientItems, game.items.ImproveItem("s1", bag));
-        Assert.Equal(4, game.Item("s1").Level);
+        Assert.Equal(5, game.Item("s1").Level);
     }
 
     [Fact]
@@ -208,6 +210,9 @@ public class ItemTests
         Assert.Equal(10, sword.Modifiers.Single().GetValue());
         sword.Refresh();
         Assert.Equal(12, sword.Modifiers.Single().GetValue());
+        sword.Data.stats_modified_values[0] = "%5";
+        sword.Refresh();
+        Assert.Equal(EStatValueType.Equipped, sword.Modifiers.Single().valueType);
         Assert.Equal(4, sword.Level);
         Assert.Equal("ITEM_SWORD", sword.DescriptionKey);
         Assert.Equal(50, sword.GetCraftingCost());

@@ -53,7 +53,8 @@ public class StatTests
     public void ModifiersAreParsedFromText(string text, bool round, float expected)
     {
         var stat = new Stat(StatType.HP, 50);
-        StatModifier modifier = factory.Parse(text, StatType.HP, false, round);
+        StatModifier modifier = factory.Parse(text, StatType.HP, false, round, EStatValueType.Equipped);
+        Assert.Equal(EStatValueType.Equipped, modifier.valueType);
         stat.AddModifier(modifier);
         Assert.Equal(expected, stat.GetCurrentValue());
         stat.DeleteModifier(modifier);

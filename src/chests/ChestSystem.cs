@@ -23,6 +23,9 @@ namespace zaltanix.chests
 		private IGameDynamicModel _gameDynamicModel;
 
 		[Zenject.Inject]
+		private IGameStaticModel _gameStaticModel;
+
+		[Zenject.Inject]
 		private ServerTimeController _serverTime;
 
 		[Zenject.Inject]
@@ -305,9 +308,8 @@ namespace zaltanix.chests
 			int premiumQuantity = resourcesWarehouse.GetPremium();
 
 			TimeSpan timeLeft;
-			// A closed chest of the player is priced by its template's opening time.
-			ChestModel playerChest = _chestWarehouse.Find(chestModel.id);
-			int chestPrice = playerChest != null ? GetOpenInstantlyPriceQuantity(playerChest, out timeLeft) : GetOpenInstantlyPriceQuantity(chestModel, out timeLeft);
+			// A chest that is not opening, free or the player's, is priced by its template's opening time.
+			int chestPrice = GetOpenInstantlyPriceQuantity(new ChestModel(chestModel, _gameStaticModel.GetChest(chestModel.templateId)), out timeLeft);
 			if (premiumQuantity < chestPrice)
 			{
 				return false;

@@ -85,10 +85,7 @@ namespace zaltanix.corebase
         public int CraftItem(Item item, Inventory resorucesInventory, Action<bool> OnFinish = null, int quantity = 1)
         {
 
-            // Returns ItemsNone whatever doCraftItem reports; call doCraftItem directly to get its
-            // error code.
-            doCraftItem(item.Id, item.TemplateId, resorucesInventory, OnFinish, quantity);
-            return ErrorCodes.ItemsNone;
+            return doCraftItem(item.Id, item.TemplateId, resorucesInventory, OnFinish, quantity);
         }
 
         public int CraftItem(string templateId, Inventory resorucesInventory, Action<bool> OnFinish = null, int quantity = 1)
@@ -99,8 +96,7 @@ namespace zaltanix.corebase
             Item item = resorucesInventory.GetitemByTemplate(templateId);
             string itemId = item != null ? item.Id : null;
 
-            doCraftItem(itemId, templateId, resorucesInventory, OnFinish, quantity);
-            return ErrorCodes.ItemsNone;
+            return doCraftItem(itemId, templateId, resorucesInventory, OnFinish, quantity);
         }
 
         /// <summary>
@@ -591,7 +587,12 @@ namespace zaltanix.corebase
 
                 sourceitem.Quantity -= amountUsed;
 
-                // Stacks that reach zero stay in the inventory here, unlike in crafting.
+                // A stack that reaches zero leaves the inventory, as in crafting.
+                if (sourceitem.Quantity == 0)
+                {
+                    resourcesInventory.Remove(sourceitem);
+                }
+
                 usedMaterials.Add(sourceitem.Id, sourceitem.Quantity);
             }
 

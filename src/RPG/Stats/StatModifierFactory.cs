@@ -61,12 +61,11 @@ namespace Zaltanix.RPG.Stats
             {
                 if (sign.Equals("%") && !round)
                 {
-                    // valueType is not passed to the percentage modifiers.
-                    return new PercentageStatModifier(type, "", parse, permanent);
+                    return new PercentageStatModifier(type, "", parse, permanent, valueType);
                 }
                 else if (sign.Equals("%") & round)
                 {
-                    return new RoundedPercentageStatModifier(type, "", parse, permanent);
+                    return new RoundedPercentageStatModifier(type, "", parse, permanent, valueType);
                 }
                 else if (sign.Equals("*"))
                 {
