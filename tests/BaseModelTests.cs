@@ -47,14 +47,14 @@ public class BaseModelTests
         EngineLoop.Frame(0.5f);
         Assert.Empty(events);
         EngineLoop.Frame(0.5f);
-        Assert.Equal(new[] { "created old" }, events);
+        Assert.Empty(events);
 
         player.Populate("{\"buildings\":{" + Building("mill", true, Now - 10) + "," + Building("barn", true, Now - 100) + "}}");
         for (int i = 0; i < 3; i++) EngineLoop.Frame(0.5f);
-        Assert.Equal(new[] { "created old", "created mill", "created barn" }, events);
+        Assert.Equal(new[] { "created mill", "created barn" }, events);
         container.Resolve<IWarehouse<Building>>().Find("mill").Data.isBuilding = false;
         for (int i = 0; i < 3; i++) EngineLoop.Frame(0.5f);
-        Assert.Equal(new[] { "finished mill", "finished barn" }, events.Skip(3));
+        Assert.Equal(new[] { "finished mill", "finished barn" }, events.Skip(2));
         Assert.False(container.Resolve<IWarehouse<Building>>().Find("barn").IsBuilding);
         Assert.True(TestGame.Until(() => TestGame.Server.Received.Count == 1));
         Assert.Equal("building/finish", TestGame.Server.Received[0].Command);
@@ -64,7 +64,7 @@ public class BaseModelTests
         dispatcher.Disable();
         player.Populate("{\"buildings\":{" + Building("silo", false, 0) + "}}");
         for (int i = 0; i < 6; i++) EngineLoop.Frame(0.5f);
-        Assert.Equal(5, events.Count);
+        Assert.Equal(4, events.Count);
     }
 
     [Fact]
@@ -86,7 +86,7 @@ public class BaseModelTests
         Assert.Equal("Camp progression", new TextType { translate = true, key = "Messages/camp_title" }.GetText());
         Assert.Equal("Welcome!", new TextType { translate = true, key = "welcome" }.GetText());
         Assert.Equal("", new TextType { translate = true, key = "" }.GetText());
-        var untranslated = new TextType { translations = { { "EN", "Hello" }, { "ES", "Hola" } } };
+        var untranslated = new TextType { translations = { { "es", "Hola" }, { "en", "Hello" } } };
         Assert.Equal("Hello", untranslated.GetText());
         Language.SwitchLanguage(LanguageCode.ES);
         Assert.Equal("Hola", untranslated.GetText());

@@ -76,12 +76,13 @@ public class DeviceTests
         Assert.Equal(1, push.CreateNotification("B", "b", "b", "b", 86400));
         push.RemoveNotification(0);
         push.CreateFakeNotification("Fake", "f", "f", "fake", 86400);
-        Assert.Equal(0, push.CreateNotification("C", "c", "c", "c", 86400));
+        Assert.Equal(0, push.CreateNotification("Your \"Gold\" chest", "c", "c", "chest", 86400));
 
         UnityEngine.Object.Destroy(push.gameObject);
         AddPushApi(container).wakeUpNotifications = new LocalPushNotificationApi.WakeUpNotification[0];
         EngineLoop.SendApplicationPause(true);
-        Assert.Equal(new[] { "B", "C", "Game" }, EtceteraAndroid.Scheduled.Select(n => n.title).OrderBy(x => x));
+        Assert.Equal(new[] { "B", "Game", "Your \"Gold\" chest" }, EtceteraAndroid.Scheduled.Select(n => n.title).OrderBy(x => x));
+        Assert.Equal(new[] { "b", "chest", "play" }, EtceteraAndroid.Scheduled.Select(n => n.extraData).OrderBy(x => x));
         EngineLoop.SendApplicationPause(false);
     }
 

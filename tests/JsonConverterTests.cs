@@ -16,6 +16,8 @@ public class JsonConverterTests
         public ObscuredBool alive;
         public ObscuredString nick;
         public ObscuredInt? bonus;
+        public ObscuredFloat? ratio;
+        public ObscuredBool? flag;
     }
 
     public class Reactive
@@ -40,7 +42,7 @@ public class JsonConverterTests
     public void ObscuredValuesAreWrittenAsStringsAndReadBack()
     {
         var converter = new ACTJsonConverter();
-        var value = new Obscured { level = 42, speed = 1.5f, alive = true, nick = null, bonus = 7 };
+        var value = new Obscured { level = 42, speed = 1.5f, alive = true, nick = null, bonus = 7, ratio = 1.5f };
         string json = JsonConvert.SerializeObject(value, converter);
         Assert.Contains("\"level\":\"42\"", json);
         Assert.Contains("\"alive\":\"True\"", json);
@@ -50,6 +52,9 @@ public class JsonConverterTests
         Assert.Equal(1.5f, (float)back.speed);
         Assert.True(back.alive);
         Assert.Null(back.nick);
+        Assert.Equal(7, (int)back.bonus.Value);
+        Assert.Equal(1.5f, (float)back.ratio.Value);
+        Assert.Null(back.flag);
         Assert.Equal("sam", (string)JsonConvert.DeserializeObject<Obscured>("{\"nick\":\"sam\"}", converter).nick);
     }
 

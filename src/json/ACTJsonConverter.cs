@@ -56,6 +56,18 @@ namespace zaltanix.json
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
+            // A nullable type reads as its underlying type; a JSON null gives null.
+            Type underlyingType = Nullable.GetUnderlyingType(objectType);
+            if (underlyingType != null)
+            {
+                if (reader.Value == null)
+                {
+                    return null;
+                }
+
+                objectType = underlyingType;
+            }
+
             if (objectType == typeof(ObscuredInt))
             {
                 // Parsing the token text accepts either a numeric or a string token. A JSON null

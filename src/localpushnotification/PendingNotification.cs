@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using MiniJSON;
 using UnityEngine;
 
 namespace zaltanix.localpushnotification
@@ -64,9 +66,17 @@ namespace zaltanix.localpushnotification
 			}
 		}
 
+		/// <summary>
+		/// The saved form that LocalPushNotificationApi reads back: every field it loads, as JSON (a
+		/// missing text is saved empty).
+		/// </summary>
 		public override string ToString()
 		{
-			return "{\"title\":\"" + title + "\",\"subTitle\":\"" + subTitle + "\",\"tickerText\":\"" + tickerText + "\",\"date\":\"" + date.ToString() + "\",\"dictionaryId\":\"" + dictionaryId + "\"}";
+			return Json.Serialize(new Dictionary<string, object>
+			{
+				{ "title", title ?? "" }, { "subTitle", subTitle ?? "" }, { "tickerText", tickerText ?? "" },
+				{ "trackingType", trackingType ?? "" }, { "date", date.ToString() }, { "dictionaryId", dictionaryId.ToString() }
+			});
 		}
 	}
 }

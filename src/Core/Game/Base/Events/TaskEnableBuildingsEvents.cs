@@ -4,7 +4,8 @@ using Zenject;
 namespace Zaltanix.Core.Game.Base.Events
 {
     /// <summary>
-    /// Starts the building events when a scene where buildings matter is entered.
+    /// Starts the building events when a scene where buildings matter is entered; the buildings that
+    /// exist by then (the player's data) raise no created event.
     /// </summary>
     public class TaskEnableBuildingsEvents : Task
     {
@@ -12,6 +13,7 @@ namespace Zaltanix.Core.Game.Base.Events
 
         protected override void DoStart()
         {
+            _dispatcher.Initialize();
             _dispatcher.Enable();
             Complete();
         }

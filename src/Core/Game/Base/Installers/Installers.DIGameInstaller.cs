@@ -85,7 +85,9 @@ namespace Zaltanix.Core.Game.Base.Installers
             Container.Bind<ResourcesWarehouse>().AsSingle();
             Container.Bind<BuildingsController>().AsSingle();
             Container.Bind<BuildingSystem>().AsSingle();
-            Container.BindInterfacesAndSelfTo<BuildingsEventsDispatcher>().AsSingle();
+            // Ticked from boot; TaskEnableBuildingsEvents initializes it once the player's data is there.
+            Container.Bind<BuildingsEventsDispatcher>().AsSingle();
+            Container.Bind<ITickable>().To<BuildingsEventsDispatcher>().AsSingle();
             Container.Bind<ChestSystem>().AsSingle();
 
             Container.BindInterfacesAndSelfTo<ClanSystem>().AsSingle();

@@ -64,9 +64,9 @@ namespace Zaltanix.Core.Game.Base.Model.Inbox
                 return Language.Get(uniqueKey, sectionName);
             }
             
-            // Keyed by the current language's string form. If that language is missing, the
-            // indexer throws KeyNotFoundException, and no other language is tried.
-            return translations[Language.CurrentLanguage().ToString()];
+            // Keyed by the current language's code in lower case ("en", "es"). If that language is
+            // missing, the indexer throws KeyNotFoundException, and no other language is tried.
+            return translations[Language.CurrentLanguage().ToString().ToLower()];
         }
     }
 }
