@@ -638,14 +638,7 @@ namespace Zaltanix.Frameworks.Clans.Systems
             // The larger of the two remaining times is returned, because joining is blocked until
             // both cooldowns are over. With 300 seconds left on leave and 900 on expel, the result
             // is 900.
-            if (joinRemTime >= expelRemTime) {
-                return joinRemTime;
-            } else if (expelRemTime > joinRemTime) {
-                return expelRemTime;
-            }
-
-            // Not reached: one of the two branches above returns.
-            return 0;
+            return System.Math.Max(joinRemTime, expelRemTime);
         }
 
         /// <summary>
