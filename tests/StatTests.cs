@@ -37,9 +37,11 @@ public class StatTests
         Assert.Equal(60, stat.GetCurrentValue());
         stat.AddModifier(runtime);
         stat.ClearModifiers(EStatValueType.Modified);
-        stat.SetValue(EStatValueType.Character, 50);
         Assert.Equal(new float[] { 50, 60, 60 }, Layers(stat));
         stat.AddModifier(runtime);
+        stat.ClearModifiers(EStatValueType.Equipped);
+        Assert.Equal(new float[] { 50, 50, 100 }, Layers(stat));
+        stat.AddModifier(equipped);
         stat.ClearModifiers();
         Assert.Equal(new float[] { 50, 50, 50 }, Layers(stat));
     }

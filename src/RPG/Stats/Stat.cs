@@ -253,10 +253,13 @@ namespace Zaltanix.RPG.Stats
             }
         }
 
+        /// <summary>
+        /// Recalculating from the layer beneath rebuilds the cleared layer without its modifiers.
+        /// </summary>
         public void ClearModifiers(EStatValueType valueType)
         {
             GetModifiers(valueType).Clear();
-            CalculateValue(valueType);
+            CalculateValue(valueType - 1);
         }
 
         /// <summary>
