@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Xunit;
 using Zaltanix.Core.Game.Server.Engine;
 using Zaltanix.Kernel;
@@ -145,6 +146,16 @@ public class ServerCallTests
         Assert.True(TestGame.Until(() => text != null));
         Assert.Equal("hello", text);
 
+        text = null;
+        downloader.DownloadText("http://files.example/files/missing.txt", 2, 20, t => text = t, code => failure = code);
+        Assert.True(TestGame.Until(() => TestGame.Log.Any(l => l.Contains("missing.txt Pending retries: 2"))));
+        float firstFailure = UnityEngine.Time.time;
+        Assert.True(TestGame.Until(() => failure != -1));
+        Assert.Equal(404, failure);
+        Assert.Null(text);
+        Assert.True(UnityEngine.Time.time - firstFailure >= 20, "retried after " + (UnityEngine.Time.time - firstFailure));
+
+        failure = -1;
         Loopback.Server.Serve("*", null);
         downloader.DownloadText("http://files.example/files/hello.txt", 2, 0, t => text = "again", code => failure = code);
         Assert.True(TestGame.Until(() => failure != -1));

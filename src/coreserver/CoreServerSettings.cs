@@ -162,9 +162,9 @@ namespace zaltanix.coreserver
 			{ eSelectedServer.pablo,				"http://172.31.56.87/game-server/" },
 			{ eSelectedServer.development,			"https://dev-server.example/" },
 			{ eSelectedServer.development_park,		"http://staging-a.example/" },
-			{ eSelectedServer.production_park,		"http://prod-a.example/" },
-			{ eSelectedServer.productionzombies,	"http://prod-b.example/" },
-			{ eSelectedServer.productionrings,		"http://prod-c.example/" },
+			{ eSelectedServer.production_park,		"https://prod-a.example/" },
+			{ eSelectedServer.productionzombies,	"https://prod-b.example/" },
+			{ eSelectedServer.productionrings,		"https://prod-c.example/" },
 		};
 	}
 }

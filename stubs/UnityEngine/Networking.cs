@@ -28,7 +28,7 @@ namespace UnityEngine.Networking
         public override bool isDone => task.IsCompleted;
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         private static readonly HttpClient _client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         private readonly HttpMethod _method;
@@ -45,10 +45,14 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; } = new DownloadHandler();
         public long responseCode { get; private set; }
         public bool isNetworkError { get; private set; }
+        public bool isHttpError => responseCode >= 400;
 
         public static UnityWebRequest Get(string url) => new UnityWebRequest(url, HttpMethod.Get, null);
 
         public static UnityWebRequest Post(string url, WWWForm form) => new UnityWebRequest(url, HttpMethod.Post, form);
+
+        // The response is released as soon as it is read; the stand-in holds nothing else to free.
+        public void Dispose() { }
 
         public UnityWebRequestAsyncOperation Send() => new UnityWebRequestAsyncOperation { task = Run() };
 

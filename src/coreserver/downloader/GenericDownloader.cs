@@ -26,15 +26,19 @@ namespace zaltanix.coreserver.downloader
         {
             while (retries > 0)
             {
-                var web = UnityWebRequest.Get(url);
+                using var web = UnityWebRequest.Get(url);
                 yield return web.Send();
 
-                if (web.isNetworkError)
+                if (web.isNetworkError || web.isHttpError)
                 {
                     Debug.LogError("ERROR DOWNLOADING " + url + " Pending retries: " + retries);
                     if(--retries == 0 && onFail != null)
                     {
                         onFail((int)web.responseCode);
+                    }
+                    if (retries > 0)
+                    {
+                        yield return new WaitForSeconds(seconds);
                     }
                 }
                 else

@@ -97,7 +97,7 @@ namespace zaltanix.coreserver.engine
 			}
 			Debug.Log(settings.serverURL + url.Replace("//","/"));
 			Debug.Log(data);
-			var webCall = UnityWebRequest.Post(settings.serverURL + url, form);
+			using var webCall = UnityWebRequest.Post(settings.serverURL + url, form);
 			_messageBus.Notify<CallStartedEvent>(new CallStartedEvent(call));
 			yield return webCall.Send();
 
