@@ -55,7 +55,10 @@ public class StatTests
     public void ModifiersAreParsedFromText(string text, bool round, float expected)
     {
         var stat = new Stat(StatType.HP, 50);
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
         StatModifier modifier = factory.Parse(text, StatType.HP, false, round, EStatValueType.Equipped);
+        System.Globalization.CultureInfo.CurrentCulture = culture;
         Assert.Equal(EStatValueType.Equipped, modifier.valueType);
         stat.AddModifier(modifier);
         Assert.Equal(expected, stat.GetCurrentValue());
@@ -87,6 +90,15 @@ public class StatTests
         hp.AddLinker(new RatioBasedLinker(strength, 1f));
         hp.ClearLinkers();
         Assert.Equal(100, hp.GetCurrentValue());
+
+        var equipped = new RatioBasedLinker(strength, 0.5f, EStatValueType.Equipped);
+        hp.AddLinker(equipped);
+        StatModifier ring = factory.CreateAddModifier(StatType.HP, "ring", 1, false, EStatValueType.Equipped);
+        hp.AddModifier(ring);
+        hp.DeleteModifier(ring);
+        Assert.Equal(new float[] { 100, 127, 127 }, Layers(hp));
+        hp.ClearLinkers();
+        Assert.Equal(100, hp.GetValue(EStatValueType.Equipped));
     }
 
     [Fact]

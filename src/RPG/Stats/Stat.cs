@@ -2,6 +2,7 @@ using Zaltanix.Core.Game.Utils.ExtensionMethods;
 using Zaltanix.RPG.Stats.Linking;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UniRx;
 using UnityEngine;
 
@@ -276,8 +277,8 @@ namespace Zaltanix.RPG.Stats
 
         #region Linkers
         /// <summary>
-        /// The linker always goes into the runtime list, whatever its valueType. It is applied once
-        /// here without a rebuild.
+        /// The linker goes into the list of the layer its valueType names. It is applied once here
+        /// without a rebuild.
         /// </summary>
         public void AddLinker(StatLinker linker)
         {
@@ -287,14 +288,14 @@ namespace Zaltanix.RPG.Stats
                 return;
             }
 
-            linkers.Add(linker);
+            GetLinkers(linker.valueType).Add(linker);
             linker.ApplyTo(this);
         }
 
         public void ClearLinkers()
         {
             // Iterates a copy because RemoveLinker changes the list.
-            foreach (var linker in new List<StatLinker>(linkers))
+            foreach (var linker in new List<StatLinker>(equippedLinkers.Concat(linkers)))
             {
                 RemoveLinker(linker);
             }
@@ -310,9 +311,10 @@ namespace Zaltanix.RPG.Stats
                 return;
             }
 
-            if (linkers.Contains(linker))
+            var list = GetLinkers(linker.valueType);
+            if (list.Contains(linker))
             {
-                linkers.Remove(linker);
+                list.Remove(linker);
                 linker.UnApplyFrom(this);
             }
         }

@@ -1,3 +1,5 @@
+using System.Globalization;
+
 namespace Zaltanix.RPG.Stats
 {
     public class StatModifierFactory
@@ -56,8 +58,8 @@ namespace Zaltanix.RPG.Stats
                 result = v;
             }
 
-            // float.TryParse uses the current culture's number format.
-            if (float.TryParse(result, out parse))
+            // The text is read with the invariant culture's number format on every machine.
+            if (float.TryParse(result, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out parse))
             {
                 if (sign.Equals("%") && !round)
                 {
