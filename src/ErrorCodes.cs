@@ -12,6 +12,7 @@ namespace zaltanix {
         public const int ItemsCraftingInsufficientItems = 351;
         public const int ItemsSourceItemNotFound = 352;
         public const int ItemsCraftingNotEnoughResources = 353;
+        public const int InventoryFull = 507;
         public const int InventoryInvalidSlot = 512;
         public const int InventoryInvalidInstanceId = 513;
         public const int ChestsNotEnoughResources = 1801;

@@ -77,6 +77,7 @@ public class ItemTests
         Assert.Equal(3, game.Item("i1").Quantity);
 
         Assert.Equal(ErrorCodes.ItemsNone, game.items.CraftItem(sword, bag, finished.Add));
+        Assert.Equal(2, sword.Quantity);
         Assert.Equal(0, game.user.GetResourceAmount("gold"));
         Assert.Null(bag.GetitemByTemplate("wood"));
         Assert.Equal(0, game.Item("w1").Quantity);
@@ -92,6 +93,9 @@ public class ItemTests
     {
         Game game = Start();
         Inventory bag = game.Inventory("bag"), chest = game.Inventory("chest");
+        bag.Data.size = 2;
+        Assert.Equal(ErrorCodes.InventoryFull, game.items.CraftItem("sword", bag));
+        bag.Data.size = 4;
         Assert.Equal(ErrorCodes.ItemsInvalidOperation, game.items.doCraftItem(null, "iron", bag));
         Assert.Equal(ErrorCodes.ItemsSourceItemNotFound, game.items.CraftItem(game.Item("s1"), chest));
         game.Item("i1").Quantity = 1;
@@ -201,6 +205,7 @@ public class ItemTests
         Item sword = game.Item("s1");
         Assert.Equal(3, sword.Level);
         Assert.Same(ItemType.ITEM, sword.Type);
+        Assert.Same(ItemType.CHEST, new Item(JsonConvert.DeserializeObject<ItemStaticModel>("{\"type\":\"CHEST\",\"categories\":[]}"), sword.Data).Type);
         Assert.Equal(new[] { ItemCategory.WEAPON, ItemCategory.EQUIPPABLE }, sword.Categories);
         StatModifier modifier = Assert.Single(sword.Modifiers);
         Assert.Equal(StatType.HP, modifier.type);

@@ -346,7 +346,7 @@ namespace zaltanix.corebase
         public static readonly ItemType SLOTITEM = new ItemType("SLOTITEM");
 
         /** Unlockable item bag. */
-        public static readonly ItemCategory CHEST = new ItemCategory("CHEST");
+        public static readonly ItemType CHEST = new ItemType("CHEST");
 
         public ItemType(string name) : base(name)
         {

@@ -137,6 +137,10 @@ namespace zaltanix.corebase
                     return ErrorCodes.ItemsCraftingInsufficientItems;
             }
 
+            // An item the inventory does not hold yet needs a free slot.
+            if (resourcesInventory.GetSlotPostion(itemCrafted) < 0 && !resourcesInventory.CanStoreItem(itemCrafted))
+                return ErrorCodes.InventoryFull;
+
             //executando a rotina de crafting do item
             //Gasta o dinheiro 
             int workingCost = itemCrafted.GetCraftingCost();
@@ -164,7 +168,9 @@ namespace zaltanix.corebase
                 usedMaterials.Add(item.Id, item.Quantity);
             }
 
-            // put the item into the inventory
+            // put the item into the inventory: a new item holds the crafted quantity, an existing
+            // stack grows by it.
+            itemCrafted.Quantity = itemCrafted.Id == itemId ? itemCrafted.Quantity + quantity : quantity;
             if (resourcesInventory.CanStoreItem(itemCrafted))
                 resourcesInventory.AddItem(itemCrafted);
 
