@@ -37,7 +37,7 @@ public class HaxeLibraryTests
                 "date-start", "05/03/2020 14:30:00", "float-speed", "1.5", "list-tags", "a, b", "list-empty", "",
                 "listfloat-weights", "1,2.5", "matrixfloat-grid", "[1,2],[3,4]", "listint-counts", "1,2.5",
                 "calc-extra", "extras,2", "ignorefield-note", "skip me"));
-        Loopback.WriteSheet(feeds, "extras", 2, Row("code", "", "label", "first"));
+        Loopback.WriteSheet(feeds, "extras", 2, Row("code", "", "label", "first"), Row("date-day", "05/03/2020 14:30:00"));
 
         var rows = GenericParser.ParseSheetToObject("book", 3);
         object row = rows.@get("w1");
@@ -62,6 +62,8 @@ public class HaxeLibraryTests
 
         JObject json = JObject.Parse(GenericParser.ParseSheetToString("extras", 2));
         Assert.Equal("first", (string)json["first"]["label"]);
+        Assert.NotNull(json[""]["day"]);
+        Assert.Throws<AggregateException>(() => System.Threading.Tasks.Task.Run(() => GenericParser.ParseSheetToObject("missing", 1)).Wait(5000));
     }
 
     [Fact]
@@ -93,9 +95,10 @@ public class HaxeLibraryTests
         Assert.False((bool)box["prizes"][1]["hightlight"]);
         JToken crate = all["gachas"]["daily"][1];
         Assert.Equal(0, (int)crate["weight"]);
-        Assert.Equal(JTokenType.Null, crate["force_total_columns"][0].Type);
+        Assert.Empty((JArray)crate["force_total_columns"]);
 
         Assert.Equal(all.ToString(), JObject.Parse(GachaParser.ParseExcelGachasStd("gacha", 5)).ToString());
+        Assert.Throws<HaxeException>(() => GachaParser.ParseExcelToJsonString("gacha", null, 7));
     }
 
     [Fact]

@@ -27,14 +27,16 @@ namespace zaltanix.gachaparser {
 				global::haxe.lang.Runtime.setField(((object) (prize) ), "id", 23515, ((object) (global::haxe.lang.Runtime.toString(global::haxe.lang.Runtime.getField(global::haxe.lang.Runtime.getField(docEntry, "gsx_name", 676601310, true), "_t", 21301, true))) ));
 				global::haxe.lang.Runtime.setField_f(((object) (prize) ), "weight", 27685240, global::haxe.lang.Runtime.toDouble(global::haxe.root.Std.parseInt(((string) (global::haxe.lang.Runtime.toString(global::haxe.lang.Runtime.getField(global::haxe.lang.Runtime.getField(docEntry, "gsx_weight", 1613457355, true), "_t", 21301, true))) ))));
 				global::haxe.lang.Runtime.setField_f(((object) (prize) ), "force_total", 1056771888, global::haxe.lang.Runtime.toDouble(global::haxe.root.Std.parseInt(((string) (global::haxe.lang.Runtime.toString(global::haxe.lang.Runtime.getField(global::haxe.lang.Runtime.getField(docEntry, "gsx_forcetotal", 1699998156, true), "_t", 21301, true))) ))));
-				// force_total_columns is a comma-separated list of ints; an empty cell yields one
-				// unparsable item.
+				// force_total_columns is a comma-separated list of ints; an empty cell leaves it
+				// empty.
 				global::haxe.root.Array<object> force_qty_columns = ((global::haxe.root.Array<object>) (global::haxe.lang.Runtime.callField(global::haxe.lang.Runtime.getField(global::haxe.lang.Runtime.getField(docEntry, "gsx_forcetotalcolumns", 746050705, true), "_t", 21301, true), "split", 24046298, new global::haxe.root.Array<object>(new object[]{","}))) );
 				int columnIndex = 0;
 				while ((columnIndex < ((global::haxe.root.Array<object>) (force_qty_columns) ).length)) {
 					string column = global::haxe.lang.Runtime.toString(((object) (((global::haxe.root.Array<object>) (force_qty_columns) )[columnIndex]) ));
 					 ++ columnIndex;
-					((global::haxe.root.Array<object>) (global::haxe.lang.Runtime.getField(((object) (prize) ), "force_total_columns", 1668924814, true)) ).push(((object) (global::haxe.root.Std.parseInt(((string) (column) ))) ));
+					if (!(string.Equals(((string) (column) ), ""))) {
+						((global::haxe.root.Array<object>) (global::haxe.lang.Runtime.getField(((object) (prize) ), "force_total_columns", 1668924814, true)) ).push(((object) (global::haxe.root.Std.parseInt(((string) (column) ))) ));
+					}
 				}
 				
 				string prizeName = ((string) (global::haxe.lang.Runtime.toString(global::haxe.lang.Runtime.getField(global::haxe.lang.Runtime.getField(docEntry, "gsx_roulettename", 1998985170, true), "_t", 21301, true))) );

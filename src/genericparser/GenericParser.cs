@@ -17,7 +17,7 @@ namespace zaltanix.genericparser {
 		/// <summary>
 		/// Fetches one worksheet of a public spreadsheet and returns its rows keyed by each row's
 		/// key value. Blocks the calling thread until the response callback has run, so it must not
-		/// be called on a thread that the callback itself needs.
+		/// be called on a thread that the callback itself needs. A failed request throws.
 		/// </summary>
 		public static global::haxe.ds.StringMap ParseSheetToObject(string spreadsheetID, int sheetNumber) {
 			global::haxe.ds.StringMap all = new global::haxe.ds.StringMap();
@@ -26,9 +26,9 @@ namespace zaltanix.genericparser {
 			bool[] completed = new bool[]{false};
 			global::haxe.Http h = new global::haxe.Http(url);
 			h.onData = new global::zaltanix.genericparser.GenericParser_ParseSheetToObject_24__Fun(completed, all);
+			h.onError = new global::zaltanix.genericparser.GenericParser_ParseSheetToObject_30__Fun();
 			h.request(((object) (false) ));
-			// Polls every 100 ms with no timeout; if onData never fires (for example on a request
-			// error) this loop never ends.
+			// Polls every 100 ms until onData has run; a failed request has thrown from onError.
 			while (!(completed[0])) {
 				global::System.Threading.Thread.Sleep(100);
 			}

@@ -58,11 +58,11 @@ namespace zaltanix.genericparser {
 							global::haxe.root.Reflect.setField(((object) (obj) ), ((string) (global::haxe.root.StringTools.replace(((string) (columnName) ), "bool-", "")) ), ((bool) (tempBool) ));
 						}
 						else if (columnName.StartsWith("date-")) {
-							content = ((string) (global::haxe.lang.Runtime.toString(global::haxe.lang.Runtime.getField(global::haxe.root.Reflect.field(((object) (docEntry) ), fieldName), "_t", 21301, true))) );
+							string date = ((string) (global::haxe.lang.Runtime.toString(global::haxe.lang.Runtime.getField(global::haxe.root.Reflect.field(((object) (docEntry) ), fieldName), "_t", 21301, true))) );
 							// Expects "dd/mm/yyyy hh:mm:ss" and reorders it, e.g. "05/03/2020
 							// 14:30:00" becomes "2020-03-05 14:30:00"; other layouts give a wrong
 							// or failed date.
-							global::haxe.root.Date d = global::haxe.root.Date.fromString(((string) (global::haxe.lang.StringExt.substr(content, 6, ((object) (4) )) + "-" + global::haxe.lang.StringExt.substr(content, 3, ((object) (2) )) + "-" + global::haxe.lang.StringExt.substr(content, 0, ((object) (2) )) + " " + global::haxe.lang.StringExt.substr(content, 11, ((object) (8) )))));
+							global::haxe.root.Date d = global::haxe.root.Date.fromString(((string) (global::haxe.lang.StringExt.substr(date, 6, ((object) (4) )) + "-" + global::haxe.lang.StringExt.substr(date, 3, ((object) (2) )) + "-" + global::haxe.lang.StringExt.substr(date, 0, ((object) (2) )) + " " + global::haxe.lang.StringExt.substr(date, 11, ((object) (8) )))));
 							// Stored as whole seconds since the Unix epoch: ticks are 100 ns, so
 							// divide by 10000 for ms and 1000 for seconds, after converting local
 							// time to UTC.

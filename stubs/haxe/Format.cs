@@ -1,5 +1,5 @@
 // Replacement for the Haxe C# runtime's JSON parser and printer (haxe.format) and its HTTP client
-// (haxe.Http: a blocking GET whose body goes to onData).
+// (haxe.Http: a blocking GET whose body goes to onData, or whose failure goes to onError).
 using System;
 using System.Globalization;
 using System.IO;
@@ -126,23 +126,30 @@ namespace haxe
 
         public string url;
         public Function onData;
+        public Function onError;
 
         public Http(string url) { this.url = url; }
 
-        /// <summary>A blocking GET whose body goes to onData; a failure or an error status calls nothing.</summary>
+        /// <summary>A blocking GET whose body goes to onData; a failure or an error status goes to onError.</summary>
         public void request(object post)
         {
-            string body;
+            string body = null, error = null;
             try
             {
                 using (HttpResponseMessage response = _client.GetAsync(url).GetAwaiter().GetResult())
                 {
-                    if (!response.IsSuccessStatusCode) return;
-                    body = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
+                    if (!response.IsSuccessStatusCode) error = "Http Error #" + (int)response.StatusCode;
+                    else body = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
                 }
             }
-            catch (HttpRequestException)
+            catch (HttpRequestException e)
             {
+                error = e.Message;
+            }
+
+            if (error != null)
+            {
+                onError?.__hx_invoke1_o(0.0, error);
                 return;
             }
 
