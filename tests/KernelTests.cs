@@ -116,6 +116,12 @@ public class KernelTests
         Assert.Equal("Main", kernel.currentScene.sceneName);
         kernel.EnterScene(99);
         Assert.Contains("The scene doesn't exist, id: 99", TestGame.Log);
+
+        kernel.EnterScene(2);
+        kernel.RestartScene();
+        Assert.True(TestGame.Until(() => !kernel.changingMainScene));
+        Assert.False(kernel.enterMainSceneLocked);
+        Assert.Equal("Main", kernel.currentScene.sceneName);
     }
 
     [Fact]
@@ -184,14 +190,18 @@ public class KernelTests
         Assert.Equal(restarts, restart.restartTasks.isRunning);
     }
 
-    [Fact]
-    public void AResumeIsTimedFromItsOwnPauseOnly()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void AResumeIsTimedFromItsOwnPauseOnly(bool checkDisabledOnResume)
     {
         DiContainer container = BootToMain();
         var restart = container.Resolve<RestartManager>();
         var time = container.Resolve<ServerTimeController>();
         EngineLoop.SendApplicationPause(true);
+        restart.isMinimizedCheckDisabled = checkDisabledOnResume;
         EngineLoop.SendApplicationPause(false);
+        restart.isMinimizedCheckDisabled = false;
         time.SetServerTimestamp(time.GetServerTimestamp() + 300);
         container.Resolve<VideoAdSystem>().ShowVideo("shop");
         EngineLoop.SendApplicationPause(true);

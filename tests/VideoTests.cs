@@ -95,11 +95,12 @@ public class VideoTests
     {
         Game game = Start();
         game.Reinitialize(order);
+        game.ads.adProviders = new[] { null, game.ads.adProviders[0] };
         EngineLoop.Frame(0.1f);
         var restart = game.container.Resolve<RestartManager>();
         var shown = new List<bool>();
         game.ads.ShowVideo("shop", shown.Add);
-        game.ads.ShowVideo("shop", shown.Add);
+        game.ads.ShowVideo("shop");
         Assert.Equal(new[] { "started 0" }, game.events);
         Assert.True(restart.isInactivityCheckDisabled);
         Assert.True(TestGame.Until(() => shown.Count == 1));

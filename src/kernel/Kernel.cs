@@ -136,6 +136,7 @@ namespace zaltanix.kernel
 				}
 
 				this.changingMainScene = false;
+				this.enterMainSceneLocked = false;
 				this.EnterScene( this.previousScene, null );
 			}
 			else

@@ -260,6 +260,8 @@ namespace zaltanix.kernel
         {
             Debug.Log($"#Kernel# Video has gained focus. Disabling restart by inactivity or losing focus.");
             _videoHasFocus = true;
+            // The pause belongs to the video, so no earlier pause may time the next resume.
+            _pauseStartedTime = default(DateTime);
         }
 
         private void OnVideoLosesFocus()

@@ -307,10 +307,14 @@ namespace zaltanix.localpushnotification
 			localHitNotification.smallIcon = "notification_icon_small";
 			localHitNotification.largeIcon = "notification_icon_big";
 
-			Color32 notificationBackgroundColor = this.gameSettings.NOTIFICATION_ICON_BACKGROUND_COLOR;
-			// Packs the color as ARGB, e.g. a=255, r=16, g=32, b=48 gives 0xFF102030.
-			int backgroundColor = ( notificationBackgroundColor.a & 0xFF ) << 24 | ( notificationBackgroundColor.r & 0xFF ) << 16 | ( notificationBackgroundColor.g & 0xFF ) << 8 | ( notificationBackgroundColor.b & 0xFF );
-			localHitNotification.color = backgroundColor;
+			// Without game settings the plugin's own background color is kept.
+			if (this.gameSettings != null)
+			{
+				Color32 notificationBackgroundColor = this.gameSettings.NOTIFICATION_ICON_BACKGROUND_COLOR;
+				// Packs the color as ARGB, e.g. a=255, r=16, g=32, b=48 gives 0xFF102030.
+				int backgroundColor = ( notificationBackgroundColor.a & 0xFF ) << 24 | ( notificationBackgroundColor.r & 0xFF ) << 16 | ( notificationBackgroundColor.g & 0xFF ) << 8 | ( notificationBackgroundColor.b & 0xFF );
+				localHitNotification.color = backgroundColor;
+			}
 
 			return EtceteraAndroid.scheduleNotification(localHitNotification);
 		}

@@ -252,7 +252,7 @@ namespace zaltanix.video
             _isVideoAvailable = available;
             if (available)
             {
-                var categories = new[] { "Videos", "IronSource", "Rewarded Video" };
+                var categories = new[] { "Video", "IronSource", "Rewarded Video" };
                 var designEvent = new DesignEvent("Received", null, categories);
                 _analyticsProvider.SendEvent(designEvent);
                 Debug.Log("#Video# IronSource new rewarded video available.");

@@ -143,8 +143,7 @@ namespace zaltanix.video
             //initialize providers
             foreach(var provider in adProviders)
             {
-                // Null slots are skipped here only; PreloadVideo, ShowVideo and IsVideoAvailable
-                // iterate adProviders without this check.
+                // Null slots are skipped here and wherever adProviders is walked.
                 if( provider == null )
                 {
                     continue;
@@ -199,7 +198,7 @@ namespace zaltanix.video
             Debug.Log("#Video# Trying to preload videos for each provider.");
             foreach(var provider in adProviders)
             {
-                provider.PreloadVideo();
+                if (provider != null) provider.PreloadVideo();
             }
         }
 
@@ -214,7 +213,7 @@ namespace zaltanix.video
             {
                 foreach (var provider in adProviders)
                 {
-                    if(provider.AdProvider == adProvider )
+                    if(provider != null && provider.AdProvider == adProvider )
                     {
                         if ( provider.ShowOfferWall() )
                         {
@@ -233,7 +232,7 @@ namespace zaltanix.video
             {
                 foreach (var provider in adProviders)
                 {
-                    if (provider.AdProvider == adProvider)
+                    if (provider != null && provider.AdProvider == adProvider)
                     {
                         if (provider.IsOfferwallAvailable())
                         {
@@ -273,16 +272,15 @@ namespace zaltanix.video
                 return;
             }
 
-            // Stored even when a show is already running, so the running video's analytics will
-            // carry the newer context.
-            _context = context;
-
             if (_showingVideo)
             {
                 Debug.Log("#Video# Canceling visualization. Already showing a video.");
-                // Returns without calling onVideoShown, so a second caller gets no reply.
+                onVideoShown?.Invoke(false);
                 return;
             }
+
+            // Stored only for a show that starts, so the running video's analytics keep its context.
+            _context = context;
 
             _onVideoShownAction = onVideoShown;
             _showingVideo = true;
@@ -329,7 +327,7 @@ namespace zaltanix.video
             {
                 foreach (var provider in adProviders)
                 {
-                    if (provider.AdProvider == adProvider)
+                    if (provider != null && provider.AdProvider == adProvider)
                     {
                         if (provider.ShowVideo())
                         {
@@ -350,7 +348,7 @@ namespace zaltanix.video
 
             foreach(var provider in adProviders)
             {
-                if (provider.ShowVideo())
+                if (provider != null && provider.ShowVideo())
                 {
                     _messageBus.Notify(new VideoPlaybackStartedEvent(VideosWatchedToday, TotalVideosWatched));
                     break;
@@ -510,7 +508,7 @@ namespace zaltanix.video
             // provider is not in the order list, and ShowVideoInServerOrder would then skip it.
             foreach(var provider in adProviders)
             {
-                if(provider.IsVideoAvailable)
+                if(provider != null && provider.IsVideoAvailable)
                 {
                     return true;
                 }
