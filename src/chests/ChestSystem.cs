@@ -61,7 +61,6 @@ namespace zaltanix.chests
 			call.Call(
 				x =>
 				{
-					CallStartOpen c = (CallStartOpen)x;
 					if (successCallback != null)
 					{
 						successCallback();
