@@ -196,8 +196,7 @@ namespace zaltanix.kernel
 			if ( previousSceneController != null )
 			{
 				//Waits until the scene is cleared.
-				SceneController sceneController = this.previousScene.sceneController;
-				yield return sceneController.ExitAndWait();
+				yield return previousSceneController.ExitAndWait();
 			}
 
 			// UI is only torn down when leaving a scene other than the initial one.
