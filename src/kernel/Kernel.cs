@@ -243,9 +243,9 @@ namespace zaltanix.kernel
 			Resources.UnloadUnusedAssets();
 			GC.Collect();
 
-			Scene sceneScene = SceneManager.GetSceneByName( newScene.sceneName );
+			Scene targetScene = SceneManager.GetSceneByName( newScene.sceneName );
 
-			if ( !sceneScene.isLoaded )
+			if ( !targetScene.isLoaded )
 			{
 				if ( loadingScreen != null )
 				{
