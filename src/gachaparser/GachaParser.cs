@@ -40,11 +40,11 @@ namespace zaltanix.gachaparser {
 			all = ((object) (new global::haxe.lang.DynamicObject(new int[]{16751324, 1247792625}, new object[]{categories, gachas}, new int[]{}, new double[]{})) );
 			global::haxe.Http httpForCategories = new global::haxe.Http(global::haxe.lang.Runtime.concat(global::haxe.lang.Runtime.concat(global::haxe.lang.Runtime.concat(global::haxe.lang.Runtime.concat("http://spreadsheets.google.com/feeds/list/", spreadsheetID), "/"), global::haxe.lang.Runtime.toString(categorySheet)), "/public/values?alt=json"));
 			httpForCategories.onData = new global::zaltanix.gachaparser.GachaParser_ParseExcelToJsonString_63__Fun(bCategories, ((object) (all) ));
-			httpForCategories.onError = new global::zaltanix.genericparser.GenericParser_ParseSheetToObject_30__Fun();
+			httpForCategories.onError = new global::zaltanix.genericparser.GenericParser_OnSheetRequestError__Fun();
 			httpForCategories.request(((object) (false) ));
 			global::haxe.Http httpForPrizes = new global::haxe.Http(global::haxe.lang.Runtime.concat(global::haxe.lang.Runtime.concat(global::haxe.lang.Runtime.concat(global::haxe.lang.Runtime.concat("http://spreadsheets.google.com/feeds/list/", spreadsheetID), "/"), global::haxe.lang.Runtime.toString(prizesSheet)), "/public/values?alt=json"));
 			httpForPrizes.onData = new global::zaltanix.gachaparser.GachaParser_ParseExcelToJsonString_106__Fun(bPrizes, ((object) (all) ));
-			httpForPrizes.onError = new global::zaltanix.genericparser.GenericParser_ParseSheetToObject_30__Fun();
+			httpForPrizes.onError = new global::zaltanix.genericparser.GenericParser_OnSheetRequestError__Fun();
 			httpForPrizes.request(((object) (false) ));
 			// Waits until both sheets have been filled in; a failed request has thrown from onError.
 			while (((( !(bCategories[0]) )) || (( !(bPrizes[0]) )))) {

@@ -26,7 +26,7 @@ namespace zaltanix.genericparser {
 			bool[] completed = new bool[]{false};
 			global::haxe.Http h = new global::haxe.Http(url);
 			h.onData = new global::zaltanix.genericparser.GenericParser_ParseSheetToObject_24__Fun(completed, all);
-			h.onError = new global::zaltanix.genericparser.GenericParser_ParseSheetToObject_30__Fun();
+			h.onError = new global::zaltanix.genericparser.GenericParser_OnSheetRequestError__Fun();
 			h.request(((object) (false) ));
 			// Polls every 100 ms until onData has run; a failed request has thrown from onError.
 			while (!(completed[0])) {

@@ -3,9 +3,9 @@ namespace zaltanix.genericparser {
 	/// Error handler for the sheet requests: a failed request throws its message, so the caller
 	/// does not wait for data that will never come.
 	/// </summary>
-	public class GenericParser_ParseSheetToObject_30__Fun : global::haxe.lang.Function {
+	public class GenericParser_OnSheetRequestError__Fun : global::haxe.lang.Function {
 		
-		public GenericParser_ParseSheetToObject_30__Fun() : base(1, 0) {
+		public GenericParser_OnSheetRequestError__Fun() : base(1, 0) {
 		}
 		
 		
